@@ -272,12 +272,15 @@ namespace Dbasic
                         // block is read once and the loop moves strictly forward.
                         l_tag = l_end;
                     }
-                    // In these modes the first parsed block is dropped. With nothing parsed, the
-                    // user is told no quotes were found and the screen is left unchanged.
+                    // In these modes the first parsed block is dropped from all four lists. With
+                    // nothing parsed, the user is told no quotes were found and the screen is left
+                    // unchanged.
                     if(CompareEqual(var_choosen, "abyss") || CompareEqual(var_choosen, "abyssbest"))
                     {
                         if((_quoteslist.Count > 0))
                         {
+                            _datelist.RemoveAt(0);
+                            _ratingslist.RemoveAt(0);
                             _numberslist.RemoveAt(0);
                             _quoteslist.RemoveAt(0);
                         }

@@ -6,13 +6,8 @@ namespace Dbasic
 	using System.Text;
 	using System.Windows.Forms;
 	using System.IO;
-	using main;
 	using HTTP;
-	using ShellAPI;
-	using SQLite;
 	using Dbasic.EnhancedControls;
-	using Dbasic.EnhancedDataGridControls;
-	using Dbasic.EnhancedOtherControls;
 
 	public partial class b4p
 	{

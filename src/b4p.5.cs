@@ -394,6 +394,7 @@ namespace Dbasic
                 _reader.Value = _command.ExecuteReader();
                 // Column 1 of the first LastQuote row holds the category and column 2 the quote
                 // index; these values also name the table read below.
+                _reader.ReadNextRow();
                 var_choosen = (string)_reader.GetValue(1);
                 var_counter = (string)_reader.GetValue(2);
                 _reader.Close();
@@ -454,7 +455,7 @@ namespace Dbasic
                         _qcounter.Text = ((var_counter == "" ? 0 :Double.Parse(var_counter,cul)) +1).ToString(cul) + "\\".ToLower(cul) + _quoteslist.Count.ToString(cul);
 
                 // Combo box positions follow the category order: last 0, abyss 1, abysstop 2,
-                // random 3, best 4, byrating 5.
+                // abyssbest 3, random 4, best 5, byrating 6.
                 _combobox1.SelectedIndex = 0;
 
                  exitp = true;
@@ -608,17 +609,17 @@ namespace Dbasic
                 var_rate = var_choosen;
                  while (true) {
                   if (var_choosen == "random") {
-                           _combobox1.SelectedIndex = 3;
-
-                       break;
-                    }
-                  else if (var_choosen == "best") {
                            _combobox1.SelectedIndex = 4;
 
                        break;
                     }
-                  else if (var_choosen == "byrating") {
+                  else if (var_choosen == "best") {
                            _combobox1.SelectedIndex = 5;
+
+                       break;
+                    }
+                  else if (var_choosen == "byrating") {
+                           _combobox1.SelectedIndex = 6;
 
                        break;
                     }

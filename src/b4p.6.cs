@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using B4PXML=System.Xml;
-using SynqIt=Synq.HTTP;
-using B4PSQL=System.Data.SQLite;
 using System.IO;
 using mono = Dbasic;
 namespace Dbasic{
@@ -409,16 +407,16 @@ var_url = "http://bash.org.ru/abyssbest?text="+var_texttofind;
 var_choosen = "abyssbest";
 }
 }
-// A proxy is used only if it is checked and a server name is set. Login details are copied only
-// when a login is entered, otherwise they are left unchanged.
+// A proxy is used only if it is checked and a server name is set. Server and port are copied
+// whenever it is used; login details only when a login is entered, otherwise they are left unchanged.
 if(((_chkproxy.Checked.ToString(cul).ToLower(cul))=="true")&&(((Control)_txtproxyserver).Text.Length>0))
 {
 var_useproxy = "true";
+var_proxyserver = ((Control)_txtproxyserver).Text;
+var_proxyport = _nmproxyport.Value.ToString(cul);
 if(((Control)_txtproxylogin).Text.Length>0)
 {
 var_proxyauth = "true";
-var_proxyserver = ((Control)_txtproxyserver).Text;
-var_proxyport = _nmproxyport.Value.ToString(cul);
 var_proxylogin = ((Control)_txtproxylogin).Text;
 var_proxypass = ((Control)_txtproxypass).Text;
 }

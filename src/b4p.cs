@@ -7,7 +7,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
-using Microsoft.WindowsCE.Forms;
 
 using Registry;
 using System.Text.RegularExpressions;
@@ -61,21 +60,21 @@ namespace Dbasic
             try
             {
                 var_args = args;
+                cul = System.Globalization.CultureInfo.InvariantCulture;
                 CEnhancedObject = new CEnhancedObject(this);
                 this.Other = new Other(this);
                 dateFormat = "MM/dd/yyyy";
                 timeFormat = "HH:mm";
                 tdRunning = System.Threading.Thread.CurrentThread;
                 // CodeBase is a URI-style path, so GetDirectoryName returns it with a "file:\"
-                // prefix.
+                // prefix on Windows and a "file:" prefix before the leading "/" on Mono.
                 b4pdir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
                 cPPC = "true";
-                // The 6-character "file:\" prefix is removed to leave a plain directory. cPPC
-                // becomes "false" only when the prefix is present and the platform is not Windows
-                // CE.
-                if (b4pdir.StartsWith("file:\\"))
+                // The prefix is removed to leave a plain directory. cPPC becomes "false" only
+                // when the prefix is present and the platform is not Windows CE.
+                if (b4pdir.StartsWith("file:"))
                 {
-                    b4pdir = b4pdir.Remove(0, 6);
+                    b4pdir = b4pdir.Remove(0, b4pdir.StartsWith("file:\\") ? 6 : 5);
                     if (Environment.OSVersion.Platform != System.PlatformID.WinCE)
                         cPPC = "false";
                 }
@@ -571,6 +570,7 @@ namespace Dbasic
                     _cleardatabase("random");
                     _cleardatabase("best");
                     _cleardatabase("byrating");
+                    _cleardatabase("abyssbest");
                     _cleardatabase("LastQuote");
                     _cleardb.Enabled = bool.Parse("false".ToLower());
                 }
