@@ -98,11 +98,12 @@ namespace Dbasic.EnhancedControls
             e.Cancel = cancelClose;
         }
 
-        protected override void OnClosed(EventArgs e)
+        /// <summary>The main form closing, shown or not yet shown, ends the program.</summary>
+        protected override void Dispose(bool disposing)
         {
-            base.OnClosed(e);
-            if (this == program.mainForm)
+            if (disposing && this == program.mainForm && !program.quitFlag)
                 program.CloseProgram();
+            base.Dispose(disposing);
         }
     }
 
