@@ -125,7 +125,9 @@ public sealed class App : IDisposable
                 return false;
             text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
             Button[] buttons = (Button[])box.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-            buttons.First(b => b != null && b.Text.Replace("&", "") == button.ToString()).PerformClick();
+            Button answer = buttons.FirstOrDefault(b => b != null && b.Text.Replace("&", "") == button.ToString());
+            Assert.True(answer != null, "no " + button + " on the message: " + text);
+            answer.PerformClick();
             return true;
         });
         return text;
