@@ -102,7 +102,10 @@ namespace Dbasic.EnhancedControls
         protected override void Dispose(bool disposing)
         {
             if (disposing && this == program.mainForm && !program.quitFlag)
+            {
                 program.CloseProgram();
+                Application.ExitThread();
+            }
             base.Dispose(disposing);
         }
     }

@@ -393,8 +393,9 @@ namespace Dbasic
                 _command.CommandText = (string)query;
                 _reader.Value = _command.ExecuteReader();
                 // Column 1 of the first LastQuote row holds the category and column 2 the quote
-                // index; these values also name the table read below.
-                _reader.ReadNextRow();
+                // index; these values also name the table read below. A new database has no row
+                // yet: the reader is closed, so the command can be used again, and nothing is shown.
+                if (!_reader.ReadNextRow()) { _reader.Close(); return ""; }
                 var_choosen = (string)_reader.GetValue(1);
                 var_counter = (string)_reader.GetValue(2);
                 _reader.Close();

@@ -99,7 +99,7 @@ public sealed class App : IDisposable
         var watch = Stopwatch.StartNew();
         while (!Call(condition))
         {
-            Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out waiting");
+            Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out waiting; open message: " + Call(p => OpenBox() == null ? "none" : BoxText(OpenBox())));
             Thread.Sleep(50);
         }
     }
@@ -107,6 +107,11 @@ public sealed class App : IDisposable
     private static Form OpenBox()
     {
         return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+    }
+
+    private static string BoxText(Form box)
+    {
+        return (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
     }
 
     public bool BoxOpen
@@ -123,7 +128,7 @@ public sealed class App : IDisposable
             Form box = OpenBox();
             if (box == null)
                 return false;
-            text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            text = BoxText(box);
             Button[] buttons = (Button[])box.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
             Button answer = buttons.FirstOrDefault(b => b != null && b.Text.Replace("&", "") == button.ToString());
             Assert.True(answer != null, "no " + button + " on the message: " + text);
