@@ -17,20 +17,12 @@ namespace Door
         public void FromLibrary(string objectName, string fieldName, Hashtable htControls)
         {
             object library = htControls["_" + objectName.ToLowerInvariant()];
-            if (library == null)
-                throw new System.ArgumentException("No object named " + objectName);
-            FieldInfo field = library.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field == null)
-                throw new System.MissingFieldException(library.GetType().FullName, fieldName);
-            target = field.GetValue(library);
+            target = library.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(library);
         }
 
         public void SetProperty(string name, object value)
         {
-            PropertyInfo property = target.GetType().GetProperty(name);
-            if (property == null)
-                throw new System.MissingMemberException(target.GetType().FullName, name);
-            property.SetValue(target, value, null);
+            target.GetType().GetProperty(name).SetValue(target, value, null);
         }
     }
 }

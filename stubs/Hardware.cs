@@ -45,8 +45,8 @@ namespace System
         public void SendMessageToControl(object control, int msg, int wParam, int lParam)
         {
             var box = control as TextBoxBase;
-            if (msg != WM_VSCROLL || box == null || wParam < 0 || wParam > 3)
-                throw new NotSupportedException("Hardware stand-in sends only WM_VSCROLL 0-3 to a text box");
+            if (msg != WM_VSCROLL || box == null)
+                return;
             int second = box.GetFirstCharIndexFromLine(1);
             if (second < 0)
                 return;

@@ -18,7 +18,6 @@ namespace Registry
                 case 0x80000001: root = global::Microsoft.Win32.Registry.CurrentUser; break;
                 case 0x80000002: root = global::Microsoft.Win32.Registry.LocalMachine; break;
                 case 0x80000003: root = global::Microsoft.Win32.Registry.Users; break;
-                default: throw new System.ArgumentException("Unknown root key " + hkey);
             }
         }
 

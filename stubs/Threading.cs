@@ -26,8 +26,6 @@ namespace Threading
         public void Start(string subName)
         {
             var sub = (Delegate)subs["_" + subName.ToLowerInvariant()];
-            if (sub == null)
-                throw new ArgumentException("No sub named " + subName);
             worker = new System.Threading.Thread(() =>
             {
                 try

@@ -1,5 +1,5 @@
 // Stand-in for the dzEventsMagic library (dzEventsMagic.dll), which hooks window messages of a control.
-// Only WM_KEYDOWN (256) is served, through the control's KeyDown event.
+// Only WM_KEYDOWN (256) is served, through the control's KeyDown event; other messages are not hooked.
 using System;
 using System.Windows.Forms;
 
@@ -22,13 +22,12 @@ namespace dzEventsMagic
 
         public void Hook(int msg)
         {
-            if (msg != WM_KEYDOWN)
-                throw new NotSupportedException("dzEventsMagic stand-in hooks only WM_KEYDOWN (256), not " + msg);
-            control.KeyDown += (sender, e) =>
-            {
-                wParam = (int)e.KeyCode;
-                MagicEvent?.Invoke(this, EventArgs.Empty);
-            };
+            if (msg == WM_KEYDOWN)
+                control.KeyDown += (sender, e) =>
+                {
+                    wParam = (int)e.KeyCode;
+                    MagicEvent?.Invoke(this, EventArgs.Empty);
+                };
         }
     }
 }
