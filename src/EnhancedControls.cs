@@ -50,6 +50,8 @@ namespace Dbasic.EnhancedControls
         public CEnhancedForm(b4p program)
         {
             this.program = program;
+            FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
             Bounds = Screen.PrimaryScreen.WorkingArea;
             BackgroundImage = new Bitmap(Width, Height);
             graphics = Graphics.FromImage(BackgroundImage);
