@@ -461,7 +461,7 @@ namespace Dbasic
 
                  exitp = true;
                  }
-                else if (var_rate == "abyss")   {
+                else if (var_rate == "abyss" || var_rate == "abyssbest")   {
  
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
@@ -479,8 +479,13 @@ namespace Dbasic
                         _datelist.Add(_reader.GetValue(0));
                 }
                     _reader.Close();
-                 	// The abyss table has no Rating column read, so _ratingslist is not filled and
-                 	// the rating labels and vote buttons are left untouched for this category.
+                 	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
+                    _command.CommandText = (string)query;
+                    _reader.Value = _command.ExecuteReader();
+                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                        _ratingslist.Add(_reader.GetValue(0));
+                  }
+                    _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
@@ -496,12 +501,14 @@ namespace Dbasic
                 _suxx.Enabled = Convert.ToBoolean("true".ToLower(cul));
                 _rulez.Enabled = Convert.ToBoolean("true".ToLower(cul));
                 _bayan.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                _rating.Text = _ratingslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprdate.Text = "Date: " + _datelist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprnumber.Text = "Number: " + _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _number.Text = _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
+                _apprrating.Text = "Rating: " + _ratingslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _mainscreen.Text = _quoteslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                         _qcounter.Text = ((var_counter == "" ? 0 :Double.Parse(var_counter,cul)) +1).ToString(cul) + "\\".ToLower(cul) + _quoteslist.Count.ToString(cul);
-                _combobox1.SelectedIndex = 1;
+                _combobox1.SelectedIndex = var_rate == "abyssbest" ? 3 : 1;
                  exitp = true;
                  }
                 else if (var_rate == "abysstop")   {

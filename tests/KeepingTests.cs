@@ -118,20 +118,25 @@ public class KeepingTests
 
     private static readonly string[] Tables = { "last", "abyss", "abysstop", "abyssbest", "random", "best", "byrating", "LastQuote" };
 
+    private static void UseDatabase(Site site)
+    {
+        using (App app = site.Start())
+        {
+            app.Click("_options");
+            app.PostClick("_chkusedb");
+            Assert.Equal("Для принятия изменений потребуется перезапуск программы!", app.Answer());
+            app.PostClick("_optionsok");
+            Assert.Equal("Пожалуйста, перезапустите программу чтобы изменения вступили в силу", app.Answer());
+            Assert.True(app.Ended());
+        }
+    }
+
     [Fact]
     public void TheDatabaseKeepsPagesAndTheLastQuoteAcrossStarts()
     {
         using (var site = new Site())
         {
-            using (App app = site.Start())
-            {
-                app.Click("_options");
-                app.PostClick("_chkusedb");
-                Assert.Equal("Для принятия изменений потребуется перезапуск программы!", app.Answer());
-                app.PostClick("_optionsok");
-                Assert.Equal("Пожалуйста, перезапустите программу чтобы изменения вступили в силу", app.Answer());
-                Assert.True(app.Ended());
-            }
+            UseDatabase(site);
             string number;
             using (App app = App.Start())
             {
@@ -153,6 +158,34 @@ public class KeepingTests
                 app.Click("_options");
                 app.Click("_cleardb");
                 Assert.True(Tables.All(t => Rows(t) == 0));
+            }
+        }
+    }
+
+    [Theory]
+    [InlineData("_goabyss", 1)]
+    [InlineData("_goabyssbest", 3)]
+    public void TheAbyssSectionsComeBackFromTheDatabase(string section, int index)
+    {
+        using (var site = new Site())
+        {
+            UseDatabase(site);
+            string number;
+            using (App app = App.Start())
+            {
+                app.Load(section);
+                app.Click("_nextquote");
+                number = app.Text("_number");
+                app.WaitFor(p => Rows("LastQuote") == 1);
+            }
+            using (App app = App.Start())
+            {
+                Assert.Equal(index, app.Call(p => ((ComboBox)p.htControls["_combobox1"]).SelectedIndex));
+                Assert.Equal("2\\5", app.Text("_qcounter"));
+                Assert.Equal(number, app.Text("_number"));
+                app.Click("_nextquote");
+                Assert.False(app.BoxOpen);
+                Assert.Equal("3\\5", app.Text("_qcounter"));
             }
         }
     }
