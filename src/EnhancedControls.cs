@@ -194,6 +194,9 @@ namespace Dbasic.EnhancedControls
         public CEnhancedButton(b4p program)
         {
             this.program = program;
+            // Mono draws a caption 4 pixels inside the padding on each side and leaves it out
+            // when it does not fit; the handheld's 20-pixel buttons need that room for their text.
+            Padding = new Padding(-4);
         }
 
         public void AddEvents()

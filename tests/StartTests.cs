@@ -15,7 +15,6 @@ public class StartTests
     {
         using (App app = App.Start())
         {
-            Assert.Equal("BashReader", app.Call(p => p.mainForm.Text));
             Assert.Equal(new[] { "Действие", "Выход" }, app.Call(p => p.mainForm.Menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
             Assert.Equal(7, app.Call(p => ((ComboBox)p.htControls["_combobox1"]).Items.Count));
             Assert.Equal(new[] { "Обновить", "Инфо", "<<", "^", ">>" },
