@@ -5,13 +5,10 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dbasic;
-using WinRegistry = Microsoft.Win32.Registry;
 using Xunit;
 
 public class HandheldTests
 {
-    private const string KeyPath = @"Software\RenraLor\BashReader";
-
     public HandheldTests()
     {
         App.Clean();
@@ -32,33 +29,26 @@ public class HandheldTests
     [Fact]
     public void TheDeviceCodeIsShownAndCopiedAndAWrongKeyIsStoredAndEndsTheProgram()
     {
-        WinRegistry.CurrentUser.DeleteSubKeyTree(KeyPath, false);
-        try
+        using (App app = App.Start())
         {
-            using (App app = App.Start())
-            {
-                app.Click("_options");
-                app.Call(p => Get<Form>(p, "_optionsform").Controls.OfType<System.Windows.Forms.TabControl>().Single().SelectedIndex = 2);
-                Assert.Equal("352099001761481", app.Text("_lbluser"));
-                Assert.True(app.Call(p => Get<Control>(p, "_lbluser").Visible && Get<Control>(p, "_btnreg").Enabled));
+            app.Click("_options");
+            app.Call(p => Get<Form>(p, "_optionsform").Controls.OfType<System.Windows.Forms.TabControl>().Single().SelectedIndex = 2);
+            Assert.Equal("352099001761481", app.Text("_lbluser"));
+            Assert.True(app.Call(p => Get<Control>(p, "_lbluser").Visible && Get<Control>(p, "_btnreg").Enabled));
 
-                app.PostClick("_btnkeycopy");
-                Assert.Equal("Код устройства скопирован в буфер обмена", app.Answer());
-                Assert.Equal("352099001761481", app.Call(p => Clipboard.GetText()));
+            app.PostClick("_btnkeycopy");
+            Assert.Equal("Код устройства скопирован в буфер обмена", app.Answer());
+            Assert.Equal("352099001761481", app.Call(p => Clipboard.GetText()));
 
-                app.Call(p => Get<Control>(p, "_txtreg").Text = "1234567890");
-                app.PostClick("_btnreg");
-                Assert.Equal("Код не верный!\r\nПрограмма будет закрыта!", app.Answer());
-                Assert.True(app.Ended());
-            }
-            using (var key = WinRegistry.CurrentUser.OpenSubKey(KeyPath))
-                Assert.Equal("1234567890", key.GetValue("Key"));
-            using (App app = App.Start())
-                Assert.Equal("352099001761481", app.Text("_lbluser"));
+            app.Call(p => Get<Control>(p, "_txtreg").Text = "1234567890");
+            app.PostClick("_btnreg");
+            Assert.Equal("Код не верный!\r\nПрограмма будет закрыта!", app.Answer());
+            Assert.True(app.Ended());
         }
-        finally
+        using (App app = App.Start())
         {
-            WinRegistry.CurrentUser.DeleteSubKeyTree(KeyPath, false);
+            Assert.Equal("352099001761481", app.Text("_lbluser"));
+            Assert.Equal("1234567890", app.Call(p => typeof(b4p).GetMethod("_getkey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(p, null)));
         }
     }
 
