@@ -63,14 +63,19 @@ namespace Dbasic
                         // href=\"/byrating/", so the substring starts at the first character of
                         // the last page number and ends at the closing quote.
                         l_pos1 = var_result.IndexOf("<span>…</span><a href="+System.Convert.ToChar(34).ToString(cul)+"/byrating/", 0).ToString(cul);
-                        l_pos2 = var_result.IndexOf(System.Convert.ToChar(34).ToString(cul)+">", int.Parse(l_pos1==""?"0":l_pos1,cul)).ToString(cul);
-                        var_mpnum = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+33), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-33));
-                        // The page counter maximum only grows here, so a smaller count parsed
-                        // later does not shrink the range already set.
-                        if(int.Parse(var_mpnum==""?"0":var_mpnum, cul) >= (double)_choosepage.Maximum)
+                        // If the marker is absent, the page range and counter are left as they
+                        // were.
+                        if(!CompareEqual(l_pos1, "-1"))
                         {
-                            _choosepage.Maximum = (int)int.Parse(var_mpnum==""?"0":var_mpnum, cul);
-                            _pagecounter.Text = _choosepage.Value.ToString(cul)+"/"+var_mpnum;
+                            l_pos2 = var_result.IndexOf(System.Convert.ToChar(34).ToString(cul)+">", int.Parse(l_pos1==""?"0":l_pos1,cul)).ToString(cul);
+                            var_mpnum = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+33), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-33));
+                            // The page counter maximum only grows here, so a smaller count parsed
+                            // later does not shrink the range already set.
+                            if(int.Parse(var_mpnum==""?"0":var_mpnum, cul) >= (double)_choosepage.Maximum)
+                            {
+                                _choosepage.Maximum = (int)int.Parse(var_mpnum==""?"0":var_mpnum, cul);
+                                _pagecounter.Text = _choosepage.Value.ToString(cul)+"/"+var_mpnum;
+                            }
                         }
                     }
                     else

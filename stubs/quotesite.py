@@ -94,10 +94,11 @@ def block(kind, q, pos=0):
     return f'<div class="q">\n<div class="head">\n{head(kind, q, pos)}</div>\n<div>{q["text"]}</div>\n</div>\n'
 
 
-def pager(base, m):
+def pager(base, m, n=None):
     if base == 'byrating':  # the parser takes the last page number from '<span>…</span><a href="/byrating/'
         links = ''.join(f'<a href="/byrating/{p}">{p}</a> ' for p in range(1, m))
-        return f'<p class="pager">Страницы: {links}<span>…</span><a href="/byrating/{m}">{m}</a></p>\n'
+        last = f'<span>{m}</span>' if n == m else f'<span>…</span><a href="/byrating/{m}">{m}</a>'  # no link to the page shown
+        return f'<p class="pager">Страницы: {links}{last}</p>\n'
     # /index and /abyssbest: the page count follows "Страницы:</span><span>" and ends at "</span><a href="
     links = ' '.join(f'<a href="/{base}/{p}">{p}</a>' for p in range(m, 0, -1))
     return f'<p class="pager"><span>Страницы:</span><span>{m}</span>{links}</p>\n'
@@ -147,7 +148,7 @@ def get(path, args):
         return page('Лучшие', 'last', by_rating(section('approved'))[:BEST])
     if name == 'byrating':
         items, m = paged(by_rating(section('approved')), n, False)
-        return page('По рейтингу', 'last', items, pager('byrating', m))
+        return page('По рейтингу', 'last', items, pager('byrating', m, n))
     if name == 'quote' and len(parts) == 2 and n in quotes and quotes[n]['section'] == 'approved':
         return page(f'Цитата #{n}', 'last', [quotes[n]])
     return None

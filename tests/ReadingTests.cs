@@ -94,6 +94,12 @@ public class ReadingTests
             app.Load("_btnchoosepage");
             Assert.Equal("2/3", app.Text("_pagecounter"));
             Assert.NotEqual("400103", app.Text("_number"));
+            // The last page has no link to the last page.
+            app.Click("_btnpage");
+            app.Call(p => ((NumericUpDown)p.htControls["_choosepage"]).Value = 3);
+            app.Load("_btnchoosepage");
+            Assert.Equal("3/3", app.Text("_pagecounter"));
+            Assert.False(app.Call(p => ((Control)p.htControls["_panel12"]).Visible));
         }
     }
 
