@@ -539,7 +539,8 @@ namespace Dbasic
 
 		/// <summary>
 		/// Posts the quote as form data, with the response ending up in var_result. On failure the
-		/// retry path closes the response and returns "", so the thread event is not fired.
+		/// retry path closes the response, the thread event is not fired, and the error goes on to
+		/// the caller, which tells the user.
 		/// </summary>
 		private string _addquote() {
 			string var_value = "";
@@ -570,9 +571,10 @@ namespace Dbasic
 				if (!CEnhancedObject.htShemotAzamim.Contains(_obj)) CEnhancedObject.htShemotAzamim.Add(_obj, "_obj");
 				_obj.FromLibrary("Request", "req", htControls);
 				_obj.SetProperty("Referer", "http://bash.org.ru/add");
-				// '@' in the e-mail is percent-encoded by hand, and the quote text goes through
-				// _encode.
-				var_value = "email=" + _txtaddemail.Text.Replace("@", "%40") + "&text=" + _encode(_txtaddquote.Text);
+				// The e-mail is URL-encoded, and the quote text goes through _encode, whose result
+				// is cleared after use, as a search does, so the next text does not follow it.
+				var_value = "email=" + SynqIt.HttpUtility.UrlEncode(_txtaddemail.Text) + "&text=" + _encode(_txtaddquote.Text);
+				var_texttofind = "";
 				// ContentLength is set from the character count of the body. It must be set before
 				// the request stream is opened.
 				_request.ContentLength = var_value.Length;
@@ -597,7 +599,8 @@ namespace Dbasic
 					err_addquote = step;
 					localVars = new string[1];
 					localVars[0] = var_value;
-					return _addquote();
+					_addquote();
+					throw;
 				}
 
 				ShowError(ex, "_addquote");

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
@@ -67,6 +68,18 @@ public class PostingTests : IDisposable
             });
             app.PostClick("_mnaddquote");
             Assert.Equal("Добавить цитату?", app.Answer(DialogResult.Yes));
+            Assert.Equal("Цитата добавлена в бездну.", app.Answer());
+
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
+            closed.Stop();
+            app.PostClick("_mnaddquote");
+            app.Answer(DialogResult.Yes);
+            Assert.Equal("Возникла ошибка при добавлении цитаты.\r\nПопробуйте добавить еще раз.", app.Answer());
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", site.Port);
+            app.PostClick("_mnaddquote");
+            app.Answer(DialogResult.Yes);
             Assert.Equal("Цитата добавлена в бездну.", app.Answer());
             app.Click("_maaddcancel");
             Assert.False(app.Call(p => ((Form)p.htControls["_formadd"]).Visible));
