@@ -3,7 +3,7 @@
 
 The program reaches it through its proxy setting, so a request line holds the full URL
 ("GET http://bash.org.ru/abyss HTTP/1.1"); plain paths work too. Pages are served in code page 1251,
-built from quotes.txt next to this file, in the form that _thread_threadevent (src/b4p.3.cs) parses.
+built from quotes.txt next to this file, in the form that _thread_threadevent (src/b4p.PageParsing.cs) parses.
 Votes and added quotes are kept in memory only; the data file is never written.
 
 Usage: python3 stubs/quotesite.py PORT [LOGIN PASSWORD]
