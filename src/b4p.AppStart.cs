@@ -97,7 +97,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_httputil");
 
-                this._httputil = new SynqIt.HttpUtility();
+                this._httputil = new System.Web.HttpUtility();
 
                 this.htControls.Add("_httputil", this._httputil);
 

@@ -40,7 +40,7 @@ if(CompareEqual(var_idx.ToString(cul),((Array)var_rus).GetLength(0).ToString(cul
 {
 // Results are appended to var_texttofind, which is not reset here, so text from an earlier call
 // carries over unless the caller clears it first.
-var_texttofind=var_texttofind+SynqIt.HttpUtility.UrlEncode((var_text[int.Parse(var_pos.ToString(cul))]).ToString(cul));
+var_texttofind=var_texttofind+System.Web.HttpUtility.UrlEncode((var_text[int.Parse(var_pos.ToString(cul))]).ToString(cul));
 break;
 }
 if(CompareEqual((var_text[int.Parse(var_pos.ToString(cul))]).ToString(cul),(((var_u=((string[])var_rus)[int.Parse(var_idx.ToString(cul))])==null?"":var_u))))

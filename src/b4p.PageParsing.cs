@@ -136,7 +136,7 @@ namespace Dbasic
                         var_quote = var_quote.Replace("<br />","\r\n");
                         // Line breaks are turned into CRLF before entity decoding, so any encoded
                         // "&lt;br&gt;" stays literal text.
-                        var_quote = SynqIt.HttpUtility.HtmlDecode(var_quote);
+                        var_quote = System.Web.HttpUtility.HtmlDecode(var_quote);
                         if(CompareEqual(var_choosen, "last") || CompareEqual(var_choosen, "random") || CompareEqual(var_choosen, "best") || CompareEqual(var_choosen, "byrating"))
                         {
                             // The offset 17 is the length of "\t<a href=\"/quote/", so the number

@@ -573,7 +573,7 @@ namespace Dbasic
 				_obj.SetProperty("Referer", "http://bash.org.ru/add");
 				// The e-mail is URL-encoded, and the quote text goes through _encode, whose result
 				// is cleared after use, as a search does, so the next text does not follow it.
-				var_value = "email=" + SynqIt.HttpUtility.UrlEncode(_txtaddemail.Text) + "&text=" + _encode(_txtaddquote.Text);
+				var_value = "email=" + System.Web.HttpUtility.UrlEncode(_txtaddemail.Text) + "&text=" + _encode(_txtaddquote.Text);
 				var_texttofind = "";
 				// ContentLength is set from the character count of the body. It must be set before
 				// the request stream is opened.

@@ -10,7 +10,6 @@ using System.Resources;
 
 using Registry;
 using System.Text.RegularExpressions;
-using SynqIt;
 using dzEventsMagic;
 using FormLib;
 using ScrollBar;
@@ -344,7 +343,7 @@ namespace Dbasic
         private global::B4PSQL.Command _command=null;
         private global::FormLib.ContextMenu _ctxt=null;
         private global::TabControl.TabControl _tbc=null;
-        private global::SynqIt.HttpUtility _httputil=null;
+        private global::System.Web.HttpUtility _httputil=null;
         #endregion
 
         #region GLOBALS
