@@ -1,4 +1,4 @@
-// The program's own runtime beside the generated class b4p: the handler types of htSubs, the
+// The program's own runtime beside the class b4p: the handler types of htSubs, the
 // streams of htStreams, and the helpers that b4p reaches as Other.
 using System;
 using System.Drawing;
