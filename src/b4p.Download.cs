@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using B4PXML=System.Xml;
 using System.IO;
-using mono = Dbasic;
 namespace Dbasic{
 public partial class b4p{
 /// <summary>

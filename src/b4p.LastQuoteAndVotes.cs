@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
 using Dbasic.EnhancedControls;
-using Dbasic;
 
 namespace Dbasic
 {

@@ -1,4 +1,4 @@
-// The handheld's parts (issue 6): registration, the context menu, the hardware keys, exit and
+// The handheld's parts: registration, the context menu, the hardware keys, exit and
 // hiding, the layout on a screen change and the on-screen keyboard.
 using System;
 using System.Linq;
