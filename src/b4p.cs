@@ -492,9 +492,8 @@ namespace Dbasic
                 {
                     lastError = exception;
                     err_updatelastquote = tryIndex;
-                    b4p tthis = this;
-                    tthis.localVars = new string[] {_sqljust};
-                    return tthis._updatelastquote();
+                    localVars = new string[] {_sqljust};
+                    return _updatelastquote();
                 }
 				
 				ShowError(exception,"_updatelastquote");
