@@ -49,7 +49,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_dzem");
 
-                this._dzem = new dzEventsMagic.dzEventsMagic((System.Windows.Forms.Control) this.CEnhancedObject.GetControlStringOrRef("number"), bool.Parse("true".ToLower(cul)));
+                this._dzem = new dzEventsMagic.dzEventsMagic((System.Windows.Forms.Control) this.CEnhancedObject.GetControlStringOrRef("number"), true);
 
                 this.htControls.Add("_dzem", this._dzem);
 
@@ -117,7 +117,7 @@ namespace Dbasic
 
                 this._flb.Resize +=new System.EventHandler(this.CEnhancedObject.MetapelEruim);
 
-                this._flb.MinimizeBox = bool.Parse("true".ToLower(cul));
+                this._flb.MinimizeBox = true;
 
                 this.htControls.Remove("_ctxt");
 
@@ -145,7 +145,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_sb");
 
-                this._sb = new ScrollBar.ScrollBar((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("OptionsForm"), 225, 0, 15, (int) (double) (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52), bool.Parse("true".ToLower(cul)));
+                this._sb = new ScrollBar.ScrollBar((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("OptionsForm"), 225, 0, 15, (int) (double) (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52), true);
 
                 this.htControls.Add("_sb", this._sb);
 
@@ -155,7 +155,7 @@ namespace Dbasic
 
                 this._sb.ValueChanged +=new System.EventHandler(this.CEnhancedObject.MetapelEruim);
 
-                this._sb.Visible = bool.Parse("false".ToLower(cul));
+                this._sb.Visible = false;
 
                 this._resizescreen();
 
@@ -333,11 +333,11 @@ namespace Dbasic
 
                     this._num2.Value = 8;
 
-                    this._storecache.Checked = bool.Parse("false".ToLower(cul));
+                    this._storecache.Checked = false;
 
-                    this._onlynew.Checked = bool.Parse("false".ToLower(cul));
+                    this._onlynew.Checked = false;
 
-                    this._chkusedb.Checked = bool.Parse("false".ToLower(cul));
+                    this._chkusedb.Checked = false;
 
                     this._numtimeout.Value = 30;
 

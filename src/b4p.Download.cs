@@ -72,11 +72,11 @@ try{
 var_srch = "search";
 if((((Control)_findpanel).Visible.ToString(cul).ToLower(cul))=="true")
 {
- ((Control)_findpanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_findpanel).Visible=false;
 }
 else
 {
- ((Control)_findpanel).Visible=bool.Parse("true".ToLower(cul));
+ ((Control)_findpanel).Visible=true;
  ((Control)_txtfind).Focus();
 }
 return "";}
@@ -171,25 +171,25 @@ string  _chkproxy_click(){
 try{
 if(((_chkproxy.Checked.ToString(cul).ToLower(cul))=="true"))
 {
- ((Control)_txtproxyserver).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_nmproxyport).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_txtproxylogin).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_txtproxypass).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_label32).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_label33).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_label34).Enabled=bool.Parse("true".ToLower(cul));
- ((Control)_label35).Enabled=bool.Parse("true".ToLower(cul));
+ ((Control)_txtproxyserver).Enabled=true;
+ ((Control)_nmproxyport).Enabled=true;
+ ((Control)_txtproxylogin).Enabled=true;
+ ((Control)_txtproxypass).Enabled=true;
+ ((Control)_label32).Enabled=true;
+ ((Control)_label33).Enabled=true;
+ ((Control)_label34).Enabled=true;
+ ((Control)_label35).Enabled=true;
 }
 else
 {
- ((Control)_txtproxyserver).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_nmproxyport).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_txtproxylogin).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_txtproxypass).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_label32).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_label33).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_label34).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_label35).Enabled=bool.Parse("false".ToLower(cul));
+ ((Control)_txtproxyserver).Enabled=false;
+ ((Control)_nmproxyport).Enabled=false;
+ ((Control)_txtproxylogin).Enabled=false;
+ ((Control)_txtproxypass).Enabled=false;
+ ((Control)_label32).Enabled=false;
+ ((Control)_label33).Enabled=false;
+ ((Control)_label34).Enabled=false;
+ ((Control)_label35).Enabled=false;
 }
 return "";}
 catch(Exception e){ShowError(e,"_chkproxy_click");
@@ -200,11 +200,11 @@ try{
 var_srch = "abyssbest";
 if((((Control)_findpanel).Visible.ToString(cul).ToLower(cul))=="true")
 {
- ((Control)_findpanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_findpanel).Visible=false;
 }
 else
 {
- ((Control)_findpanel).Visible=bool.Parse("true".ToLower(cul));
+ ((Control)_findpanel).Visible=true;
  ((Control)_txtfind).Focus();
 }
 return "";}
@@ -254,11 +254,11 @@ try{
 var_srch = "abyss";
 if((((Control)_findpanel).Visible.ToString(cul).ToLower(cul))=="true")
 {
- ((Control)_findpanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_findpanel).Visible=false;
 }
 else
 {
- ((Control)_findpanel).Visible=bool.Parse("true".ToLower(cul));
+ ((Control)_findpanel).Visible=true;
  ((Control)_txtfind).Focus();
 }
 return "";}
@@ -275,13 +275,13 @@ return "";}
 string  _download_click(){
 try{
  ((Control)_lblstate).Text = "         Загрузка...";
- ((Control)_prevquote).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_nextquote).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_btninfo).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_btndownload).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_btnpage).Enabled=bool.Parse("false".ToLower(cul));
- ((Control)_panel12).Visible=bool.Parse("true".ToLower(cul));
- _timer4.Enabled=bool.Parse("true".ToLower(cul));
+ ((Control)_prevquote).Enabled=false;
+ ((Control)_nextquote).Enabled=false;
+ ((Control)_btninfo).Enabled=false;
+ ((Control)_btndownload).Enabled=false;
+ ((Control)_btnpage).Enabled=false;
+ ((Control)_panel12).Visible=true;
+ _timer4.Enabled=true;
  // Clears the lists before the worker thread fills them, so quotes from the previous download
  // never mix with the new ones.
  _quoteslist.Clear();
@@ -302,7 +302,7 @@ for(string i=_combobox1.SelectedIndex.ToString(cul);true;i="0")
 {
 if(i=="0")
 {
- ((Control)_pagepanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_pagepanel).Visible=false;
 var_choosen = "last";
 if(CompareEqual(var_chold,var_choosen))
 {
@@ -318,7 +318,7 @@ else
 if(i=="1")
 {
 var_url = "http://bash.org.ru/abyss";
- ((Control)_pagepanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_pagepanel).Visible=false;
 var_choosen = "abyss";
 flag=true;
 }
@@ -326,14 +326,14 @@ else
 if(i=="2")
 {
 var_url = "http://bash.org.ru/abysstop";
- ((Control)_pagepanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_pagepanel).Visible=false;
 var_choosen = "abysstop";
 flag=true;
 }
 else
 if(i=="3")
 {
- ((Control)_pagepanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_pagepanel).Visible=false;
 var_choosen = "abyssbest";
 if(CompareEqual(var_chold,var_choosen))
 {
@@ -349,7 +349,7 @@ else
 if(i=="4")
 {
 var_url = "http://bash.org.ru/random";
- ((Control)_pagepanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_pagepanel).Visible=false;
 var_choosen = "random";
 flag=true;
 }
@@ -357,7 +357,7 @@ else
 if(i=="5")
 {
 var_url = "http://bash.org.ru/best";
- ((Control)_pagepanel).Visible=bool.Parse("false".ToLower(cul));
+ ((Control)_pagepanel).Visible=false;
 var_choosen = "best";
 flag=true;
 }

@@ -109,7 +109,7 @@ namespace Dbasic
                                 l_pos1 = var_result.IndexOf("<p style="+System.Convert.ToChar(34).ToString(cul)+"margin: 0 0 10px 0; padding: 0;"+System.Convert.ToChar(34).ToString(cul)+"><b>", 0).ToString(cul);
                                 l_start = var_result.IndexOf("</b></p>", int.Parse(l_pos1==""?"0":l_pos1, cul)).ToString(cul);
                                 l_r = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+46), (int)(int.Parse(l_start==""?"0":l_start, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-46));
-                                _panel12.Visible = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                                _panel12.Visible = false;
                                 MessageBox.Show(l_r, "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1).ToString(cul);
                                 // Clearing var_choosen keeps a later call from showing the same
                                 // reply again.
@@ -447,12 +447,12 @@ namespace Dbasic
                         // also off when no search is active.
                         if(l_switch == "abysstop")
                         {
-                            _rulez.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                            _suxx.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                            _bayan.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                            _rulez.Enabled = false;
+                            _suxx.Enabled = false;
+                            _bayan.Enabled = false;
                             if(var_srch.Length.ToString(cul)=="0")
                             {
-                                _btnpage.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                                _btnpage.Enabled = false;
                             }
                         }
                         else
@@ -461,15 +461,15 @@ namespace Dbasic
                             {
                                 if(CompareEqual(var_choosen, "byrating") || CompareEqual(var_choosen, "last") || CompareEqual(var_choosen, "abyssbest"))
                                 {
-                                    _btnpage.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
+                                    _btnpage.Enabled = true;
                                 }
                                 else
                                 {
-                                    _btnpage.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                                    _btnpage.Enabled = false;
                                 }
-                                _rulez.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
-                                _suxx.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
-                                _bayan.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
+                                _rulez.Enabled = true;
+                                _suxx.Enabled = true;
+                                _bayan.Enabled = true;
                             }
                         }
                         // Any search disables paging. An abyss search also disables voting,
@@ -478,11 +478,11 @@ namespace Dbasic
                         {
                             if(CompareEqual(var_srch, "abyss"))
                             {
-                                _rulez.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                                _suxx.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                                _bayan.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                                _rulez.Enabled = false;
+                                _suxx.Enabled = false;
+                                _bayan.Enabled = false;
                             }
-                            _btnpage.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                            _btnpage.Enabled = false;
                         }
                         _apprdate.Text = "Date: "+_datelist[0].ToString();
                         _apprnumber.Text = "Number: "+_numberslist[0].ToString();
@@ -490,38 +490,38 @@ namespace Dbasic
                         _rating.Text = _ratingslist[0].ToString();
                         _number.Text = _numberslist[0].ToString();
                         _qcounter.Text = (int.Parse(var_counter==""?"0":var_counter, cul)+1).ToString(cul)+"\\"+_quoteslist.Count.ToString(cul);
-                        _nextquote.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
-                        _prevquote.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
-                        _btninfo.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
+                        _nextquote.Enabled = true;
+                        _prevquote.Enabled = true;
+                        _btninfo.Enabled = true;
                         _mainscreen.Text = _quoteslist[0].ToString();
                     }
                     else
                     {
                         _qcounter.Text = "";
-                        _nextquote.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                        _prevquote.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                        _btninfo.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                        _nextquote.Enabled = false;
+                        _prevquote.Enabled = false;
+                        _btninfo.Enabled = false;
                         _mainscreen.Text = "";
                         _rating.Text = "";
                         _apprnumber.Text = "";
                         _apprdate.Text = "";
                         _number.Text = "";
-                        _panel12.Visible = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                        _panel12.Visible = false;
                         MessageBox.Show("Новых цитат нет", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1).ToString(cul);
                     }
                 }
                 else
                 {
                     _qcounter.Text = "";
-                    _nextquote.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                    _prevquote.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                    _btninfo.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                    _nextquote.Enabled = false;
+                    _prevquote.Enabled = false;
+                    _btninfo.Enabled = false;
                     _mainscreen.Text = "";
                     _rating.Text = "";
                     _apprnumber.Text = "";
                     _apprdate.Text = "";
                     _number.Text = "";
-                    _panel12.Visible = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                    _panel12.Visible = false;
                 }
                 // The database write happens after the screen update, whether or not any quotes
                 // were found or the page was empty.
@@ -531,16 +531,16 @@ namespace Dbasic
                     _panel12.Refresh();
                     _databaseevent();
                     _updatelastquote();
-                    _timer4.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                    _panel12.Visible = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                    _timer4.Enabled = false;
+                    _panel12.Visible = false;
                 }
                 else
                 {
-                    _timer4.Enabled = bool.Parse(((false).ToString(cul)).ToLower(cul));
-                    _panel12.Visible = bool.Parse(((false).ToString(cul)).ToLower(cul));
+                    _timer4.Enabled = false;
+                    _panel12.Visible = false;
                 }
                 // Re-enabled on every normal path, so another download can start.
-                _btndownload.Enabled = bool.Parse(((true).ToString(cul)).ToLower(cul));
+                _btndownload.Enabled = true;
                 return "";
             }
             catch(Exception e)

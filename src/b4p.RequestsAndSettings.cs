@@ -70,10 +70,10 @@ namespace Dbasic
 					if (CompareEqual(var_proxyauth, "true")) {
 						// The port follows the same rule as the timeout: empty gives 0. The
 						// credentials are passed only when proxy_auth is "true".
-						_request.SetProxy2(var_proxyserver, (int)(var_proxyport == "" ? 0.0 : double.Parse(var_proxyport, cul)), bool.Parse("false".ToLower(cul)), var_proxylogin, var_proxypass);
+						_request.SetProxy2(var_proxyserver, (int)(var_proxyport == "" ? 0.0 : double.Parse(var_proxyport, cul)), false, var_proxylogin, var_proxypass);
 					}
 					else {
-						_request.SetProxy(var_proxyserver, (int)(var_proxyport == "" ? 0.0 : double.Parse(var_proxyport, cul)), bool.Parse("false".ToLower(cul)));
+						_request.SetProxy(var_proxyserver, (int)(var_proxyport == "" ? 0.0 : double.Parse(var_proxyport, cul)), false);
 					}
 
 				}
@@ -150,9 +150,9 @@ namespace Dbasic
 							GC.Collect();
 						}
 
-						Cursor.Current = (bool.Parse("true".ToLower(cul))) ? Cursors.WaitCursor : Cursors.Default;
+						Cursor.Current = Cursors.WaitCursor;
 						_createsettings();
-						Cursor.Current = (bool.Parse("false".ToLower(cul))) ? Cursors.WaitCursor : Cursors.Default;
+						Cursor.Current = Cursors.Default;
 						MessageBox.Show("Файл настроек поврежден, или не подходит для этой версии!\r\nПерезапустите программу!", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 						// Turning off the close prompt lets the exit go ahead without asking for
 						// confirmation.
@@ -566,7 +566,7 @@ namespace Dbasic
 				_request.ContentType = "application/x-www-form-urlencoded";
 				_request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
 				htControls.Remove("_obj");
-				_obj = new Door.Object(bool.Parse("false".ToLower(cul)));
+				_obj = new Door.Object(false);
 				htControls.Add("_obj", _obj);
 				if (!CEnhancedObject.htShemotAzamim.Contains(_obj)) CEnhancedObject.htShemotAzamim.Add(_obj, "_obj");
 				_obj.FromLibrary("Request", "req", htControls);
@@ -579,7 +579,7 @@ namespace Dbasic
 				// the request stream is opened.
 				_request.ContentLength = var_value.Length;
 				htControls.Remove("_stream");
-				_stream = new BinaryFile.BinaryFile(_request.GetStream(), bool.Parse("true".ToLower(cul)));
+				_stream = new BinaryFile.BinaryFile(_request.GetStream(), true);
 				htControls.Add("_stream", _stream);
 				if (!CEnhancedObject.htShemotAzamim.Contains(_stream)) CEnhancedObject.htShemotAzamim.Add(_stream, "_stream");
 				_stream.WriteBytes(_stream.StringToBytes(var_value));
@@ -640,8 +640,8 @@ namespace Dbasic
 
 				step = 1;
 				_thread.Abort();
-				_panel12.Visible = bool.Parse("false".ToLower(cul));
-				_btndownload.Enabled = bool.Parse("true".ToLower(cul));
+				_panel12.Visible = false;
+				_btndownload.Enabled = true;
 				return "";
 			}
 			catch (Exception ex) {
@@ -665,7 +665,7 @@ namespace Dbasic
 				if (err_mnaddquote_click > 0) {
 					if (err_mnaddquote_click == 1) {
 						err_mnaddquote_click = 0;
-						Cursor.Current = (bool.Parse("false".ToLower(cul))) ? Cursors.WaitCursor : Cursors.Default;
+						Cursor.Current = Cursors.Default;
 						MessageBox.Show("Возникла ошибка при добавлении цитаты.\r\nПопробуйте добавить еще раз.", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 						return "";
 					}
@@ -676,9 +676,9 @@ namespace Dbasic
 				if ((_txtaddquote.Text.Length > 0.0)) {
 					if ((((int)MessageBox.Show("Добавить цитату?", "Подтверждение", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1)).ToString(cul) == "6")) {
 						var_choosen = "add";
-						Cursor.Current = (bool.Parse("true".ToLower(cul))) ? Cursors.WaitCursor : Cursors.Default;
+						Cursor.Current = Cursors.WaitCursor;
 						_addquote();
-						Cursor.Current = (bool.Parse("false".ToLower(cul))) ? Cursors.WaitCursor : Cursors.Default;
+						Cursor.Current = Cursors.Default;
 					}
 
 				}

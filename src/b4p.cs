@@ -523,7 +523,7 @@ namespace Dbasic
                 // not fail. The button is disabled afterwards because there is nothing left to
                 // clear.
                 System.IO.File.Delete(System.IO.Path.Combine(b4pdir,"cache.txt"));
-                _clearcache.Enabled = bool.Parse("false".ToLower());
+                _clearcache.Enabled = false;
                 return "";
             }
             catch(System.Exception exception)
@@ -556,7 +556,7 @@ namespace Dbasic
                 if(CompareEqual(var_dbopened,"false"))
                 {
                     System.IO.File.Delete(System.IO.Path.Combine(b4pdir,"Quotes.sl3"));
-                    _cleardb.Enabled = bool.Parse("false".ToLower());
+                    _cleardb.Enabled = false;
                 }
                 else
                 {
@@ -570,7 +570,7 @@ namespace Dbasic
                     _cleardatabase("byrating");
                     _cleardatabase("abyssbest");
                     _cleardatabase("LastQuote");
-                    _cleardb.Enabled = bool.Parse("false".ToLower());
+                    _cleardb.Enabled = false;
                 }
                 return "";
             }
