@@ -249,9 +249,7 @@ namespace Dbasic
 
                 }
 
-                // The file check becomes text and is compared with "true" rather than used as a
-                // bool; the result is the same, true when settings.dat exists in b4pdir.
-                d = !(System.IO.File.Exists(System.IO.Path.Combine(this.b4pdir, "settings.dat")).ToString(cul).ToLower(cul).ToLower(cul) == "true");
+                d = !System.IO.File.Exists(System.IO.Path.Combine(this.b4pdir, "settings.dat"));
 
                 if (!d)
 
@@ -293,7 +291,7 @@ namespace Dbasic
 
                     this._chkusedb.Checked = bool.Parse(this._readsettings("use_db").ToLower(cul));
 
-                    d = !(this._chkusedb.Checked.ToString(cul).ToLower(cul) == "true");
+                    d = !this._chkusedb.Checked;
 
                     // With the database option on, the database is created or opened before the
                     // last quote is loaded, since _loadlastquote depends on it. Both branches

@@ -70,7 +70,7 @@ try{
 // var_srch selects the search target that _download_click reads. Each find button sets it before
 // toggling the shared find panel.
 var_srch = "search";
-if((((Control)_findpanel).Visible.ToString(cul).ToLower(cul))=="true")
+if(_findpanel.Visible)
 {
  ((Control)_findpanel).Visible=false;
 }
@@ -96,7 +96,7 @@ try{
 // A new database file gets every table created. An existing file is only opened, so any table
 // added later would be missing from old files.
 bool var_fileexists = File.Exists(Path.Combine(b4pdir,"Quotes.sl3"));
-if(var_fileexists.ToString(cul).ToLower(cul)=="false")
+if(!var_fileexists)
 {
 // Each object is replaced in htControls by name and registered once in htShemotAzamim, so later
 // lookups by name find the new instance.
@@ -169,7 +169,7 @@ return "";}
 }
 string  _chkproxy_click(){
 try{
-if(((_chkproxy.Checked.ToString(cul).ToLower(cul))=="true"))
+if(_chkproxy.Checked)
 {
  ((Control)_txtproxyserver).Enabled=true;
  ((Control)_nmproxyport).Enabled=true;
@@ -198,7 +198,7 @@ return "";}
 string  _abyssbestfind_click(){
 try{
 var_srch = "abyssbest";
-if((((Control)_findpanel).Visible.ToString(cul).ToLower(cul))=="true")
+if(_findpanel.Visible)
 {
  ((Control)_findpanel).Visible=false;
 }
@@ -235,7 +235,7 @@ return "";}
 }
 string  _btnpage_click(){
 try{
- ((Control)_pagepanel).Visible=bool.Parse((((Control)_pagepanel).Visible.ToString(cul).ToLower(cul).ToLower(cul)!="true").ToString(cul).ToLower(cul).ToLower(cul));
+ _pagepanel.Visible=!_pagepanel.Visible;
 return "";}
 catch(Exception e){ShowError(e,"_btnpage_click");
 return "";}
@@ -252,7 +252,7 @@ return "";}
 string  _abyssfind_click(){
 try{
 var_srch = "abyss";
-if((((Control)_findpanel).Visible.ToString(cul).ToLower(cul))=="true")
+if(_findpanel.Visible)
 {
  ((Control)_findpanel).Visible=false;
 }
@@ -293,7 +293,7 @@ var_counter = "0";
 // number from _choosepage is added to the URL; switching sections loads the first page.
 var_chold = var_choosen;
 // Plain section browsing applies only when no search is pending and the mode is not "add".
-if(CompareEqual(var_srch,"")&&((!CompareEqual(var_choosen,"add")).ToString(cul).ToLower(cul).ToLower(cul)=="true"))
+if(CompareEqual(var_srch,"")&&!CompareEqual(var_choosen,"add"))
 {
 bool flag=false;
 // This loop runs once. The break below always fires because i is never empty, so the loop only
@@ -407,7 +407,7 @@ var_choosen = "abyssbest";
 }
 // A proxy is used only if it is checked and a server name is set. Server and port are copied
 // whenever it is used; login details only when a login is entered, otherwise they are left unchanged.
-if(((_chkproxy.Checked.ToString(cul).ToLower(cul))=="true")&&(((Control)_txtproxyserver).Text.Length>0))
+if(_chkproxy.Checked&&(_txtproxyserver.Text.Length>0))
 {
 var_useproxy = "true";
 var_proxyserver = ((Control)_txtproxyserver).Text;

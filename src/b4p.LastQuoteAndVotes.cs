@@ -257,7 +257,7 @@ namespace Dbasic
             {
                 // The checkbox state is stored as the lowercase text "true" or "false", the same
                 // form used elsewhere for settings flags.
-                if ((_chkcloseprompt.Checked.ToString(cul).ToLower(cul) == "true".ToLower(cul)))
+                if (_chkcloseprompt.Checked)
                 {
                     var_closeprmpt = "true";
                 }
@@ -332,23 +332,23 @@ namespace Dbasic
                 // Despite its name, var_isnotexist is true when the file does exist; each clear
                 // button is enabled only when its file is present, and never disabled here.
                 bool var_isnotexist = System.IO.File.Exists(Path.Combine(b4pdir , "cache.txt"));
-                if ((var_isnotexist.ToString(cul).ToLower(cul).ToLower(cul) == "true"))
+                if (var_isnotexist)
                 {
                     _clearcache.Enabled = Convert.ToBoolean("true".ToLower(cul));
                 }
                 var_isnotexist = System.IO.File.Exists(Path.Combine(b4pdir , "numbers.dat"));
-                if ((var_isnotexist.ToString(cul).ToLower(cul).ToLower(cul) == "true"))
+                if (var_isnotexist)
                 {
                     _clearonlynew.Enabled = Convert.ToBoolean("true".ToLower(cul));
                 }
                 var_isnotexist = System.IO.File.Exists(Path.Combine(b4pdir , "Quotes.sl3"));
-                if ((var_isnotexist.ToString(cul).ToLower(cul).ToLower(cul) == "true"))
+                if (var_isnotexist)
                 {
                     _cleardb.Enabled = Convert.ToBoolean("true".ToLower(cul));
                     // The database is marked as opened only when Quotes.sl3 exists and the
                     // use-database box is checked.
                     var_isnotexist = _chkusedb.Checked;
-                if ((var_isnotexist.ToString(cul).ToLower(cul) == "true"))
+                if (var_isnotexist)
                 {
                     var_dbopened = "true";
 			    }
@@ -410,7 +410,7 @@ namespace Dbasic
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _quoteslist.Add(_reader.GetValue(0));
                 }
@@ -418,7 +418,7 @@ namespace Dbasic
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _datelist.Add(_reader.GetValue(0));
                 }
@@ -426,7 +426,7 @@ namespace Dbasic
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
                         _ratingslist.Add(_reader.GetValue(0));
 
                 }
@@ -434,7 +434,7 @@ namespace Dbasic
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
                         _numberslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
@@ -465,7 +465,7 @@ namespace Dbasic
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _quoteslist.Add(_reader.GetValue(0));
                 }
@@ -473,7 +473,7 @@ namespace Dbasic
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _datelist.Add(_reader.GetValue(0));
                 }
@@ -481,14 +481,14 @@ namespace Dbasic
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
                         _ratingslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _numberslist.Add(_reader.GetValue(0));
                   }
@@ -515,7 +515,7 @@ namespace Dbasic
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _quoteslist.Add(_reader.GetValue(0));
                 }
@@ -523,7 +523,7 @@ namespace Dbasic
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _datelist.Add(_reader.GetValue(0));
                 }
@@ -531,14 +531,14 @@ namespace Dbasic
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
                         _ratingslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
                         _numberslist.Add(_reader.GetValue(0));
                 }
                     _reader.Close();
@@ -562,14 +562,14 @@ namespace Dbasic
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 	            _quoteslist.Add(_reader.GetValue(0));
                 }
                     _reader.Close();
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _datelist.Add(_reader.GetValue(0));
                 }
@@ -577,7 +577,7 @@ namespace Dbasic
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _ratingslist.Add(_reader.GetValue(0));
 
@@ -586,7 +586,7 @@ namespace Dbasic
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
                     _command.CommandText = (string)query;
                     _reader.Value = _command.ExecuteReader();
-                while (_reader.ReadNextRow().ToString(cul).ToLower(cul) == "true") {
+                while (_reader.ReadNextRow()) {
 
                         _numberslist.Add(_reader.GetValue(0));
                   }

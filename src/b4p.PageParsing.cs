@@ -87,7 +87,7 @@ namespace Dbasic
                             l_pos1 = var_result.IndexOf("Страницы:</span><span>", 0).ToString(cul);
                             // If the marker is absent, the page range and counter are left as they
                             // were.
-                            if(((!CompareEqual(l_pos1, "-1"))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                            if(!CompareEqual(l_pos1, "-1"))
                             {
                                 l_pos2 = var_result.IndexOf("</span><a href=", int.Parse(l_pos1==""?"0":l_pos1, cul)).ToString(cul);
                                 var_mpnum = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+22), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-22));
@@ -172,7 +172,7 @@ namespace Dbasic
                             // Blocks starting with a script or iframe are ads. Because they are
                             // skipped, no entry is added to any of the four lists, and the lists
                             // stay the same length.
-                            if(((!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                            if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
                                 _numberslist.Add(l_number);
@@ -200,7 +200,7 @@ namespace Dbasic
                             }
                             l_dateend = var_result.IndexOf("</div>", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
                             l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+10), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-10));
-                            if(((!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                            if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
                                 _ratingslist.Add(l_rating);
@@ -212,7 +212,7 @@ namespace Dbasic
                         {
                             // In abyss search results there is no number link, so the number is
                             // looked up only outside that search and "---" is stored instead.
-                            if(((!CompareEqual(var_srch, "abyss"))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                            if(!CompareEqual(var_srch, "abyss"))
                             {
                                 // The offset 18 is the length of "[ <a href=\"/abyss/". The number
                                 // ends at "/rulez".
@@ -231,10 +231,10 @@ namespace Dbasic
                             }
                             l_dateend = var_result.IndexOf("</div>", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
                             l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+10), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-10));
-                            if(((!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                            if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
-                                if(((!CompareEqual(var_srch, "abyss"))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                                if(!CompareEqual(var_srch, "abyss"))
                                 {
                                     _numberslist.Add(l_number);
                                 }
@@ -265,7 +265,7 @@ namespace Dbasic
                             }
                             l_dateend = var_result.IndexOf(")", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
                             l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+11), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-11)).Replace(" в "," ");
-                            if(((!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                            if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
                                 _numberslist.Add(l_number);
@@ -336,7 +336,7 @@ namespace Dbasic
                             }
                         }
                     }
-                    if(((_storecache.Checked).ToString(cul).ToLower(cul) == "true"))
+                    if(_storecache.Checked)
                     {
                         // The cache file is overwritten on each call. Every quote is followed by a
                         // line of "=" as a separator.
@@ -358,9 +358,9 @@ namespace Dbasic
                     }
                     // The "only new" filter applies only to the newest listing. numbers.dat holds
                     // the numbers seen on the previous fetch, one per line.
-                    if(CompareEqual(var_choosen, "last") && (_onlynew.Checked).ToString(cul).ToLower(cul) == "true")
+                    if(CompareEqual(var_choosen, "last") && _onlynew.Checked)
                     {
-                        if(((File.Exists(Path.Combine(b4pdir, "numbers.dat"))).ToString(cul).ToLower(cul) == "true"))
+                        if(File.Exists(Path.Combine(b4pdir, "numbers.dat")))
                         {
                             this.htStreams.Add("c1", new CStreamReader(Path.Combine(b4pdir, "numbers.dat"), Encoding.UTF8));
                             l_tmp = ((StreamReader)this.htStreams["c1"]).ReadLine();
@@ -405,7 +405,7 @@ namespace Dbasic
                             l_step = -1;
                             for(; l_step > 0 ? l_n2 <= l_n1 : l_n2 >= l_n1; l_n2=l_n2+l_step)
                             {
-                                if(((_oldnumlist.IndexOf(_numberslist[int.Parse(l_start==""?"0":l_start, cul)-1].ToString()).ToString(cul) != (-1).ToString(cul))).ToString(cul).ToLower(cul).ToLower(cul) == "true")
+                                if(_oldnumlist.IndexOf(_numberslist[int.Parse(l_start==""?"0":l_start, cul)-1].ToString()) != -1)
                                 {
                                     // The matched number is removed from _oldnumlist too, so a
                                     // duplicate number on the page is filtered only as often as it
@@ -525,7 +525,7 @@ namespace Dbasic
                 }
                 // The database write happens after the screen update, whether or not any quotes
                 // were found or the page was empty.
-                if(((_chkusedb.Checked).ToString(cul).ToLower(cul) == "true"))
+                if(_chkusedb.Checked)
                 {
                     _lblstate.Text = "     Запись в базу...";
                     _panel12.Refresh();

@@ -278,7 +278,7 @@ namespace Dbasic
 		/// </summary>
 		private string _hw_sipchanged() {
 			try {
-				if ((_hw.SIPEnabled.ToString(cul).ToLower(cul).ToLower(cul) == "true")) {
+				if (_hw.SIPEnabled) {
 					_findpanel.Top = (int)(_findpanel.Top - (_hw.SIPHeight / 2.0));
 					_pagepanel.Top = (int)(_pagepanel.Top - (_hw.SIPHeight / 2.0));
 				}
@@ -314,7 +314,7 @@ namespace Dbasic
 				_apprrating.Text = "Rating: " + _ratingslist[(int)(var_counter == "" ? 0.0 : double.Parse(var_counter, cul))].ToString();
 				// The counter is shown 1-based, for example "3\10" for index 2.
 				_qcounter.Text = (((var_counter == "" ? 0.0 : double.Parse(var_counter, cul)) + 1.0).ToString(cul) + "\\" + _quoteslist.Count.ToString(cul));
-				if ((CompareEqual(_chkusedb.Checked.ToString(cul).ToLower(cul), "true"))) {
+				if (_chkusedb.Checked) {
 					_thread.Start("UpdateLastQuote");
 				}
 
@@ -341,7 +341,7 @@ namespace Dbasic
 				// The file is read fully into _settingslist and closed before the writer opens it
 				// with overwrite.
 				bool var_value5 = System.IO.File.Exists(Path.Combine(b4pdir, ("settings.dat")));
-				if ((CompareEqual(var_value5.ToString(cul).ToLower(cul).ToLower(cul), "true"))) {
+				if (var_value5) {
 					htStreams.Add("set", new CStreamReader(Path.Combine(b4pdir, ("settings.dat")), Encoding.UTF8));
 					var_value2 = ((System.IO.StreamReader) htStreams["set"]).ReadLine();
 					var_value4 = ((var_value2 == null) ? "@eof@" : var_value2);
@@ -399,7 +399,7 @@ namespace Dbasic
 
 		private string _btninfo_click() {
 			try {
-				_infopanel.Visible = bool.Parse((!_infopanel.Visible).ToString(cul).ToLower(cul).ToLower(cul));
+				_infopanel.Visible = !_infopanel.Visible;
 				return "";
 			}
 			catch (Exception ex) {
@@ -425,7 +425,7 @@ namespace Dbasic
 				_number.Text = _numberslist[(int)(var_counter == "" ? 0.0 : double.Parse(var_counter, cul))].ToString();
 				_apprrating.Text = "Rating: " + _ratingslist[(int)(var_counter == "" ? 0.0 : double.Parse(var_counter, cul))].ToString();
 				_qcounter.Text = (((var_counter == "" ? 0.0 : double.Parse(var_counter, cul)) + 1.0).ToString(cul) + "\\" + _quoteslist.Count.ToString(cul));
-				if ((CompareEqual(_chkusedb.Checked.ToString(cul).ToLower(cul), "true"))) {
+				if (_chkusedb.Checked) {
 					_thread.Start("UpdateLastQuote");
 				}
 
@@ -453,7 +453,7 @@ namespace Dbasic
 				// use_db is written only when it changed, and the program then closes, because the
 				// change needs a restart to take effect. The other options are saved first, so
 				// they persist even after the exit.
-				if ((_readsettings("use_db") != _chkusedb.Checked.ToString(cul).ToLower(cul)).ToString(cul).ToLower(cul) == "true") {
+				if (_readsettings("use_db") != _chkusedb.Checked.ToString(cul).ToLower(cul)) {
 					((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("use_db", _chkusedb.Checked.ToString(cul).ToLower(cul));
 					MessageBox.Show("Пожалуйста, перезапустите программу чтобы изменения вступили в силу", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 					var_closeprmpt = "false";

@@ -378,7 +378,7 @@ return "";
 				if (key == "37") {
 				// Paging and the info toggle need more than one loaded quote.
 				if ((bool)(_quoteslist.Count > 1)) {
-					if ((bool)(_infopanel.Visible.ToString(cul).ToLower(cul) == "false")) {
+					if (!_infopanel.Visible) {
 						_prevquote_click();
 					}
 					else {
@@ -387,8 +387,8 @@ return "";
 				}
 				}
 				if (key == "38"){
-				if ((bool)(_infopanel.Visible.ToString(cul).ToLower(cul) == "false")) {
-					if ((bool)(_chkscrollbypage.Checked.ToString(cul).ToLower(cul) == "false")) {
+				if (!_infopanel.Visible) {
+					if (!_chkscrollbypage.Checked) {
 						// 0x0115 is WM_VSCROLL. wParam 0 and 1 scroll by a line, 2 and 3 by a
 						// page, depending on the scroll-by-page option.
 						_hw.SendMessageToControl(CEnhancedObject.GetControlStringOrRef("MainScreen"), 0x0115, 0, 0);
@@ -403,7 +403,7 @@ return "";
 				}
 				if (key == "39"){
 				if ((bool)(_quoteslist.Count > 1)) {
-					if ((bool)(_infopanel.Visible.ToString(cul).ToLower(cul) == "false")) {
+					if (!_infopanel.Visible) {
 						_nextquote_click();
 					}
 					else {
@@ -412,8 +412,8 @@ return "";
 				}
 				}
 				if (key == "40"){
-				if ((bool)(_infopanel.Visible.ToString(cul).ToLower(cul) == "false")) {
-					if ((bool)(_chkscrollbypage.Checked.ToString(cul).ToLower(cul) == "false")) {
+				if (!_infopanel.Visible) {
+					if (!_chkscrollbypage.Checked) {
 						_hw.SendMessageToControl(CEnhancedObject.GetControlStringOrRef("MainScreen"), 0x0115, 1, 0);
 					}
 					else {
@@ -424,13 +424,13 @@ return "";
 				if (key == "134"){
 				// The visibility is read once, so showing the panel in the first branch does not
 				// make the second branch hide it again.
-				string visibleState = _infopanel.Visible.ToString(cul).ToLower(cul);
-				if (visibleState == "false") {
+				bool visibleState = _infopanel.Visible;
+				if (!visibleState) {
 				if ((bool)(_quoteslist.Count > 1)) {
 					_infopanel.Visible = (bool)(System.Convert.ToBoolean("true".ToLower(cul)));
 				}
 				}
-				if (visibleState == "true"){
+				if (visibleState){
 				if ((bool)(_quoteslist.Count > 1)) {
 					_infopanel.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
 				}
