@@ -329,26 +329,25 @@ namespace Dbasic
             try
             {
                 _optionsform.show();
-                // Despite its name, var_isnotexist is true when the file does exist; each clear
-                // button is enabled only when its file is present, and never disabled here.
-                bool var_isnotexist = System.IO.File.Exists(Path.Combine(b4pdir , "cache.txt"));
-                if (var_isnotexist)
+                // Each clear button is enabled only when its file is present, and never disabled
+                // here.
+                bool var_fileexists = System.IO.File.Exists(Path.Combine(b4pdir , "cache.txt"));
+                if (var_fileexists)
                 {
                     _clearcache.Enabled = Convert.ToBoolean("true".ToLower(cul));
                 }
-                var_isnotexist = System.IO.File.Exists(Path.Combine(b4pdir , "numbers.dat"));
-                if (var_isnotexist)
+                var_fileexists = System.IO.File.Exists(Path.Combine(b4pdir , "numbers.dat"));
+                if (var_fileexists)
                 {
                     _clearonlynew.Enabled = Convert.ToBoolean("true".ToLower(cul));
                 }
-                var_isnotexist = System.IO.File.Exists(Path.Combine(b4pdir , "Quotes.sl3"));
-                if (var_isnotexist)
+                var_fileexists = System.IO.File.Exists(Path.Combine(b4pdir , "Quotes.sl3"));
+                if (var_fileexists)
                 {
                     _cleardb.Enabled = Convert.ToBoolean("true".ToLower(cul));
                     // The database is marked as opened only when Quotes.sl3 exists and the
                     // use-database box is checked.
-                    var_isnotexist = _chkusedb.Checked;
-                if (var_isnotexist)
+                if (_chkusedb.Checked)
                 {
                     var_dbopened = "true";
 			    }
