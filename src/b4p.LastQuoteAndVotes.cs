@@ -148,7 +148,7 @@ namespace Dbasic
             _request.AddHeader( "X-Requested-With", "XMLHttpRequest" );
 
             htControls.Remove("_obj");
-            _obj = new Door.Object(Convert.ToBoolean("false".ToLower(cul)));
+            _obj = new Door.Object(false);
             htControls.Add("_obj", _obj);
             if(!CEnhancedObject.htShemotAzamim.Contains(_obj)) CEnhancedObject.htShemotAzamim.Add(_obj,"_obj");
             // The Referer header is set through _obj rather than on _request directly; it must be
@@ -164,7 +164,7 @@ namespace Dbasic
             // while the body stays ASCII, as it does for numeric quotes and plain action names.
             _request.ContentLength = (long)((double)(strRequest.Length) );
             htControls.Remove("_stream");
-            _stream = new BinaryFile.BinaryFile( _request.GetStream(), Convert.ToBoolean("true".ToLower(cul)) );
+            _stream = new BinaryFile.BinaryFile( _request.GetStream(), true );
             htControls.Add("_stream", _stream);
             if(!CEnhancedObject.htShemotAzamim.Contains(_stream)) CEnhancedObject.htShemotAzamim.Add(_stream,"_stream");
 
@@ -334,17 +334,17 @@ namespace Dbasic
                 bool var_fileexists = System.IO.File.Exists(Path.Combine(b4pdir , "cache.txt"));
                 if (var_fileexists)
                 {
-                    _clearcache.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                    _clearcache.Enabled = true;
                 }
                 var_fileexists = System.IO.File.Exists(Path.Combine(b4pdir , "numbers.dat"));
                 if (var_fileexists)
                 {
-                    _clearonlynew.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                    _clearonlynew.Enabled = true;
                 }
                 var_fileexists = System.IO.File.Exists(Path.Combine(b4pdir , "Quotes.sl3"));
                 if (var_fileexists)
                 {
-                    _cleardb.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                    _cleardb.Enabled = true;
                     // The database is marked as opened only when Quotes.sl3 exists and the
                     // use-database box is checked.
                 if (_chkusedb.Checked)
@@ -437,12 +437,12 @@ namespace Dbasic
                         _numberslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
-                _nextquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _prevquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _btninfo.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _suxx.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _rulez.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _bayan.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                _nextquote.Enabled = true;
+                _prevquote.Enabled = true;
+                _btninfo.Enabled = true;
+                _suxx.Enabled = true;
+                _rulez.Enabled = true;
+                _bayan.Enabled = true;
                 _rating.Text = _ratingslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprdate.Text = "Date: " + _datelist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprnumber.Text = "Number: " + _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
@@ -493,12 +493,12 @@ namespace Dbasic
                   }
                     _reader.Close();
 
-                _nextquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _prevquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _btninfo.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _suxx.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _rulez.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _bayan.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                _nextquote.Enabled = true;
+                _prevquote.Enabled = true;
+                _btninfo.Enabled = true;
+                _suxx.Enabled = true;
+                _rulez.Enabled = true;
+                _bayan.Enabled = true;
                 _rating.Text = _ratingslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprdate.Text = "Date: " + _datelist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprnumber.Text = "Number: " + _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
@@ -543,9 +543,9 @@ namespace Dbasic
                     _reader.Close();
 
                 // The voting buttons are not enabled for abysstop, only navigation and info.
-                _nextquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _prevquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _btninfo.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                _nextquote.Enabled = true;
+                _prevquote.Enabled = true;
+                _btninfo.Enabled = true;
                 _rating.Text = _ratingslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprdate.Text = "Date: " + _datelist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprnumber.Text = "Number: " + _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
@@ -590,12 +590,12 @@ namespace Dbasic
                         _numberslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
-                _nextquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _prevquote.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _btninfo.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _suxx.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _rulez.Enabled = Convert.ToBoolean("true".ToLower(cul));
-                _bayan.Enabled = Convert.ToBoolean("true".ToLower(cul));
+                _nextquote.Enabled = true;
+                _prevquote.Enabled = true;
+                _btninfo.Enabled = true;
+                _suxx.Enabled = true;
+                _rulez.Enabled = true;
+                _bayan.Enabled = true;
                 _rating.Text = _ratingslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprdate.Text = "Date: " + _datelist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
                 _apprnumber.Text = "Number: " + _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString();
@@ -654,7 +654,7 @@ namespace Dbasic
                 // Removing numbers.dat resets the only-new tracking; the button is then disabled
                 // until options show the file exists again.
                 System.IO.File.Delete(Path.Combine(b4pdir , "numbers.dat") );
-                _clearonlynew.Enabled = Convert.ToBoolean("false".ToLower(cul));
+                _clearonlynew.Enabled = false;
                 return "";
             }
             catch (Exception errret)

@@ -69,7 +69,7 @@ namespace Dbasic {
 				// the option panels are pinned to the top.
 				if ((bool)(System.Convert.ToBoolean(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 > (var_fheight == "" ? 0d : Double.Parse(var_fheight, cul))))) {
 					if ((bool)((_panelgeneral.Height + 2) <= System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52)) {
-						_sb.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
+						_sb.Visible = false;
 						_panelgeneral.Top = (int)(0);
 						_panelconnection.Top = (int)(0);
 						_aboutpanel.Top = (int)(0);
@@ -97,7 +97,7 @@ namespace Dbasic {
 					if ((bool)((_panelgeneral.Height - 2) > System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52)) {
 						_sb.Height = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 - 22);
 						_sb.Maximum = (int)(_panelgeneral.Height - (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52) + 15);
-						_sb.Visible = (bool)(System.Convert.ToBoolean("true".ToLower(cul)));
+						_sb.Visible = true;
 						_sb.BringToFront();
 					}
 					_btndownload.Top = (int)(_btndownload.Top + (b == "" ? 0d : Double.Parse(b, cul)));
@@ -160,7 +160,7 @@ return "";
 		}
 		private string _btncancelfind_click() {
 			try {
-				_findpanel.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
+				_findpanel.Visible = false;
 				return "";
 			}
 			catch (System.Exception __ex) {
@@ -170,7 +170,7 @@ return "";
 		}
 		private string _aboutok_click() {
 			try {
-				_aboutpanel.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
+				_aboutpanel.Visible = false;
 				return "";
 			}
 			catch (System.Exception __ex) {
@@ -199,7 +199,7 @@ return "";
 				var_srch = "";
 				_txtfind.Text = "";
 				var_texttofind = "";
-				_findpanel.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
+				_findpanel.Visible = false;
 				return "";
 			}
 			catch (System.Exception __ex) {
@@ -210,7 +210,7 @@ return "";
 		private string _btnchoosepage_click() {
 			try {
 				_download_click();
-				_pagepanel.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
+				_pagepanel.Visible = false;
 				return "";
 			}
 			catch (System.Exception __ex) {
@@ -427,12 +427,12 @@ return "";
 				bool visibleState = _infopanel.Visible;
 				if (!visibleState) {
 				if ((bool)(_quoteslist.Count > 1)) {
-					_infopanel.Visible = (bool)(System.Convert.ToBoolean("true".ToLower(cul)));
+					_infopanel.Visible = true;
 				}
 				}
 				if (visibleState){
 				if ((bool)(_quoteslist.Count > 1)) {
-					_infopanel.Visible = (bool)(System.Convert.ToBoolean("false".ToLower(cul)));
+					_infopanel.Visible = false;
 				}
 				}
 				}
