@@ -27,7 +27,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_tbc");
 
-                this._tbc = new TabControl.TabControl((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("OptionsForm"), 0, 0, (int) (double) System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, (int) (double) (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52));
+                this._tbc = new TabControl.TabControl((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("OptionsForm"), 0, 0, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52);
 
                 this.htControls.Add("_tbc", this._tbc);
 
@@ -63,7 +63,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_thread");
 
-                this._thread = new Threading.Thread((object) this);
+                this._thread = new Threading.Thread(this);
 
                 this.htControls.Add("_thread", this._thread);
 
@@ -107,7 +107,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_flb");
 
-                this._flb = new FormLib.FormLib((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("MainForm"), (object) this);
+                this._flb = new FormLib.FormLib((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("MainForm"), this);
 
                 this.htControls.Add("_flb", this._flb);
 
@@ -145,7 +145,7 @@ namespace Dbasic
 
                 this.htControls.Remove("_sb");
 
-                this._sb = new ScrollBar.ScrollBar((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("OptionsForm"), 225, 0, 15, (int) (double) (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52), true);
+                this._sb = new ScrollBar.ScrollBar((System.Windows.Forms.Form) this.CEnhancedObject.GetControlStringOrRef("OptionsForm"), 225, 0, 15, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52, true);
 
                 this.htControls.Add("_sb", this._sb);
 
@@ -273,13 +273,13 @@ namespace Dbasic
 
                     this._chkproxy_click();
 
-                    ((System.Windows.Forms.Control) this._txtproxyserver).Text = this._readsettings("proxy_server");
+                    this._txtproxyserver.Text = this._readsettings("proxy_server");
 
                     this._nmproxyport.Value = (int) double.Parse(this._readsettings("proxy_port"), cul);
 
-                    ((System.Windows.Forms.Control) this._txtproxylogin).Text = this._readsettings("proxy_login");
+                    this._txtproxylogin.Text = this._readsettings("proxy_login");
 
-                    ((System.Windows.Forms.Control) this._txtproxypass).Text = this._readsettings("proxy_pass");
+                    this._txtproxypass.Text = this._readsettings("proxy_pass");
 
                     this._chkscrollbypage.Checked = bool.Parse(this._readsettings("scroll_by_page").ToLower(cul));
 
@@ -300,7 +300,7 @@ namespace Dbasic
 
                     {
 
-                        ((System.Windows.Forms.ListControl) this._combobox1).SelectedIndex = 0;
+                        this._combobox1.SelectedIndex = 0;
 
                         this._createdatabase();
 
@@ -312,7 +312,7 @@ namespace Dbasic
 
                     {
 
-                        ((System.Windows.Forms.ListControl) this._combobox1).SelectedIndex = 0;
+                        this._combobox1.SelectedIndex = 0;
 
                     }
 
@@ -327,7 +327,7 @@ namespace Dbasic
                     // options keep whatever the form designer set.
                     this._createsettings();
 
-                    ((System.Windows.Forms.ListControl) this._combobox1).SelectedIndex = 0;
+                    this._combobox1.SelectedIndex = 0;
 
                     this._num2.Value = 8;
 
@@ -341,22 +341,22 @@ namespace Dbasic
 
                 }
 
-                ((System.Windows.Forms.Control) this._mainscreen).Font=new System.Drawing.Font(((System.Windows.Forms.Control) this._mainscreen).Font.Name, (float) (double) (double) this._num2.Value, ((System.Windows.Forms.Control) this._mainscreen).Font.Style);
+                this._mainscreen.Font=new System.Drawing.Font(this._mainscreen.Font.Name, (float) this._num2.Value, this._mainscreen.Font.Style);
 
                 // The minimums are set only after the values are loaded. A saved value below 1 is
                 // therefore taken as-is; raising the minimum later may or may not clamp it,
                 // depending on the control.
-                this._num2.Minimum = (decimal) 1;
+                this._num2.Minimum = 1;
 
-                this._numtimeout.Minimum = (decimal) 1;
+                this._numtimeout.Minimum = 1;
 
-                this._choosepage.Minimum = (decimal) 1;
+                this._choosepage.Minimum = 1;
 
                 // The timeout is held in milliseconds as text using the culture cul, for example
                 // 30 seconds becomes "30000".
-                this.var_tout = ((double) (double) this._numtimeout.Value * 1000).ToString(cul);
+                this.var_tout = ((double) this._numtimeout.Value * 1000).ToString(cul);
 
-                ((System.Windows.Forms.Control) this._number).Focus();
+                this._number.Focus();
 
                 return "";
 
@@ -405,13 +405,13 @@ namespace Dbasic
 
                         // Copy acts only when there is a selection; with a zero-length selection
                         // the clipboard is left unchanged rather than cleared.
-                        if (CompareEqual(this.var_focus, "fMainScreen") && ((System.Windows.Forms.TextBoxBase) this._mainscreen).SelectionLength > 0)
+                        if (CompareEqual(this.var_focus, "fMainScreen") && this._mainscreen.SelectionLength > 0)
 
                         {
 
                             // Start and length come from the box's own selection, so the slice
                             // stays inside its text.
-                            buffer = this.Other.SubString(((System.Windows.Forms.Control) this._mainscreen).Text, (int) (double) ((System.Windows.Forms.TextBoxBase) this._mainscreen).SelectionStart, (int) (double) ((System.Windows.Forms.TextBoxBase) this._mainscreen).SelectionLength);
+                            buffer = this.Other.SubString(this._mainscreen.Text, this._mainscreen.SelectionStart, this._mainscreen.SelectionLength);
 
                             this._hw.SetClipboardData(buffer);
 
@@ -421,11 +421,11 @@ namespace Dbasic
 
                         {
 
-                            if (CompareEqual(this.var_focus, "fAddQuote") && ((System.Windows.Forms.TextBoxBase) this._txtaddquote).SelectionLength > 0)
+                            if (CompareEqual(this.var_focus, "fAddQuote") && this._txtaddquote.SelectionLength > 0)
 
                             {
 
-                                buffer = this.Other.SubString(((System.Windows.Forms.Control) this._txtaddquote).Text, (int) (double) ((System.Windows.Forms.TextBoxBase) this._txtaddquote).SelectionStart, (int) (double) ((System.Windows.Forms.TextBoxBase) this._txtaddquote).SelectionLength);
+                                buffer = this.Other.SubString(this._txtaddquote.Text, this._txtaddquote.SelectionStart, this._txtaddquote.SelectionLength);
 
                                 this._hw.SetClipboardData(buffer);
 
@@ -435,11 +435,11 @@ namespace Dbasic
 
                             {
 
-                                if (CompareEqual(this.var_focus, "fAddEmail") && ((System.Windows.Forms.TextBoxBase) this._txtaddemail).SelectionLength > 0)
+                                if (CompareEqual(this.var_focus, "fAddEmail") && this._txtaddemail.SelectionLength > 0)
 
                                 {
 
-                                    buffer = this.Other.SubString(((System.Windows.Forms.Control) this._txtaddemail).Text, (int) (double) ((System.Windows.Forms.TextBoxBase) this._txtaddemail).SelectionStart, (int) (double) ((System.Windows.Forms.TextBoxBase) this._txtaddemail).SelectionLength);
+                                    buffer = this.Other.SubString(this._txtaddemail.Text, this._txtaddemail.SelectionStart, this._txtaddemail.SelectionLength);
 
                                     this._hw.SetClipboardData(buffer);
 
@@ -467,7 +467,7 @@ namespace Dbasic
 
                                 // Copy all puts the whole text on the clipboard, even when it is
                                 // empty.
-                                this._hw.SetClipboardData(((System.Windows.Forms.Control) this._mainscreen).Text);
+                                this._hw.SetClipboardData(this._mainscreen.Text);
 
                             }
 
@@ -479,7 +479,7 @@ namespace Dbasic
 
                                 {
 
-                                    this._hw.SetClipboardData(((System.Windows.Forms.Control) this._txtaddquote).Text);
+                                    this._hw.SetClipboardData(this._txtaddquote.Text);
 
                                 }
 
@@ -491,7 +491,7 @@ namespace Dbasic
 
                                     {
 
-                                        this._hw.SetClipboardData(((System.Windows.Forms.Control) this._txtaddemail).Text);
+                                        this._hw.SetClipboardData(this._txtaddemail.Text);
 
                                     }
 
@@ -515,7 +515,7 @@ namespace Dbasic
 
                                 {
 
-                                    ((System.Windows.Forms.Control) this._mainscreen).Text = this._hw.GetClipboardData();
+                                    this._mainscreen.Text = this._hw.GetClipboardData();
 
                                 }
 
@@ -527,7 +527,7 @@ namespace Dbasic
 
                                     {
 
-                                        ((System.Windows.Forms.Control) this._txtaddquote).Text = this._hw.GetClipboardData();
+                                        this._txtaddquote.Text = this._hw.GetClipboardData();
 
                                     }
 
@@ -539,7 +539,7 @@ namespace Dbasic
 
                                         {
 
-                                            ((System.Windows.Forms.Control) this._txtaddemail).Text = this._hw.GetClipboardData();
+                                            this._txtaddemail.Text = this._hw.GetClipboardData();
 
                                         }
 

@@ -57,7 +57,7 @@ return "";}
 }
 string  _rulez_click(){
 try{
- ((Control)_apprrating).Text = "Rating: обновление...";
+ _apprrating.Text = "Rating: обновление...";
 var_act = "rulez";
 var_rate = "true";
  _thread.Start("ChangeRating");
@@ -72,12 +72,12 @@ try{
 var_srch = "search";
 if(_findpanel.Visible)
 {
- ((Control)_findpanel).Visible=false;
+ _findpanel.Visible=false;
 }
 else
 {
- ((Control)_findpanel).Visible=true;
- ((Control)_txtfind).Focus();
+ _findpanel.Visible=true;
+ _txtfind.Focus();
 }
 return "";}
 catch(Exception e){ShowError(e,"_apprfind_click");
@@ -103,20 +103,20 @@ if(!var_fileexists)
 htControls.Remove("_connect");
  _connect=new B4PSQL.Connection();
 htControls.Add("_connect",this._connect);
-if(!(CEnhancedObject.htShemotAzamim.Contains(((Object)this._connect))))
- CEnhancedObject.htShemotAzamim.Add(((Object)this._connect),"_connect");
+if(!(CEnhancedObject.htShemotAzamim.Contains(this._connect)))
+ CEnhancedObject.htShemotAzamim.Add(this._connect,"_connect");
 htControls.Remove("_reader");
  _reader=new B4PSQL.DataReader();
 htControls.Add("_reader",this._reader);
-if(!(CEnhancedObject.htShemotAzamim.Contains(((Object)this._reader))))
- CEnhancedObject.htShemotAzamim.Add(((Object)this._reader),"_reader");
+if(!(CEnhancedObject.htShemotAzamim.Contains(this._reader)))
+ CEnhancedObject.htShemotAzamim.Add(this._reader,"_reader");
 htControls.Remove("_command");
  // The command is bound to _connect.Value before Open is called below. Keep this order when
  // creating the objects.
  _command=new B4PSQL.Command("",_connect.Value);
 htControls.Add("_command",this._command);
-if(!(CEnhancedObject.htShemotAzamim.Contains(((Object)this._command))))
- CEnhancedObject.htShemotAzamim.Add(((Object)this._command),"_command");
+if(!(CEnhancedObject.htShemotAzamim.Contains(this._command)))
+ CEnhancedObject.htShemotAzamim.Add(this._command,"_command");
  _connect.Open("Data Source = "+b4pdir+"\\Quotes.sl3");
 // Every section table uses the same four columns, named to match the var_choosen values set in
 // _download_click.
@@ -150,18 +150,18 @@ else
 htControls.Remove("_connect");
  _connect=new B4PSQL.Connection();
 htControls.Add("_connect",this._connect);
-if(!(CEnhancedObject.htShemotAzamim.Contains(((Object)this._connect))))
- CEnhancedObject.htShemotAzamim.Add(((Object)this._connect),"_connect");
+if(!(CEnhancedObject.htShemotAzamim.Contains(this._connect)))
+ CEnhancedObject.htShemotAzamim.Add(this._connect,"_connect");
 htControls.Remove("_reader");
  _reader=new B4PSQL.DataReader();
 htControls.Add("_reader",this._reader);
-if(!(CEnhancedObject.htShemotAzamim.Contains(((Object)this._reader))))
- CEnhancedObject.htShemotAzamim.Add(((Object)this._reader),"_reader");
+if(!(CEnhancedObject.htShemotAzamim.Contains(this._reader)))
+ CEnhancedObject.htShemotAzamim.Add(this._reader,"_reader");
 htControls.Remove("_command");
  _command=new B4PSQL.Command("",_connect.Value);
 htControls.Add("_command",this._command);
-if(!(CEnhancedObject.htShemotAzamim.Contains(((Object)this._command))))
- CEnhancedObject.htShemotAzamim.Add(((Object)this._command),"_command");
+if(!(CEnhancedObject.htShemotAzamim.Contains(this._command)))
+ CEnhancedObject.htShemotAzamim.Add(this._command,"_command");
  _connect.Open("Data Source = "+b4pdir+"\\Quotes.sl3");}
 return "";}
 catch(Exception e){ShowError(e,"_createdatabase");
@@ -171,25 +171,25 @@ string  _chkproxy_click(){
 try{
 if(_chkproxy.Checked)
 {
- ((Control)_txtproxyserver).Enabled=true;
- ((Control)_nmproxyport).Enabled=true;
- ((Control)_txtproxylogin).Enabled=true;
- ((Control)_txtproxypass).Enabled=true;
- ((Control)_label32).Enabled=true;
- ((Control)_label33).Enabled=true;
- ((Control)_label34).Enabled=true;
- ((Control)_label35).Enabled=true;
+ _txtproxyserver.Enabled=true;
+ _nmproxyport.Enabled=true;
+ _txtproxylogin.Enabled=true;
+ _txtproxypass.Enabled=true;
+ _label32.Enabled=true;
+ _label33.Enabled=true;
+ _label34.Enabled=true;
+ _label35.Enabled=true;
 }
 else
 {
- ((Control)_txtproxyserver).Enabled=false;
- ((Control)_nmproxyport).Enabled=false;
- ((Control)_txtproxylogin).Enabled=false;
- ((Control)_txtproxypass).Enabled=false;
- ((Control)_label32).Enabled=false;
- ((Control)_label33).Enabled=false;
- ((Control)_label34).Enabled=false;
- ((Control)_label35).Enabled=false;
+ _txtproxyserver.Enabled=false;
+ _nmproxyport.Enabled=false;
+ _txtproxylogin.Enabled=false;
+ _txtproxypass.Enabled=false;
+ _label32.Enabled=false;
+ _label33.Enabled=false;
+ _label34.Enabled=false;
+ _label35.Enabled=false;
 }
 return "";}
 catch(Exception e){ShowError(e,"_chkproxy_click");
@@ -200,12 +200,12 @@ try{
 var_srch = "abyssbest";
 if(_findpanel.Visible)
 {
- ((Control)_findpanel).Visible=false;
+ _findpanel.Visible=false;
 }
 else
 {
- ((Control)_findpanel).Visible=true;
- ((Control)_txtfind).Focus();
+ _findpanel.Visible=true;
+ _txtfind.Focus();
 }
 return "";}
 catch(Exception e){ShowError(e,"_abyssbestfind_click");
@@ -223,12 +223,12 @@ return "";}
 }
 string  _sb_valuechanged(){
 try{
- ((Control)_panelgeneral).Top=(int)(0- _sb.Value);
- ((Control)_panelconnection).Top=(int)(0- _sb.Value);
- ((Control)_aboutpanel).Top=(int)(0- _sb.Value);
- ((Control)_panelgeneral).Refresh();
- ((Control)_panelconnection).Refresh();
- ((Control)_aboutpanel).Refresh();
+ _panelgeneral.Top=-_sb.Value;
+ _panelconnection.Top=-_sb.Value;
+ _aboutpanel.Top=-_sb.Value;
+ _panelgeneral.Refresh();
+ _panelconnection.Refresh();
+ _aboutpanel.Refresh();
 return "";}
 catch(Exception e){ShowError(e,"_sb_valuechanged");
 return "";}
@@ -254,12 +254,12 @@ try{
 var_srch = "abyss";
 if(_findpanel.Visible)
 {
- ((Control)_findpanel).Visible=false;
+ _findpanel.Visible=false;
 }
 else
 {
- ((Control)_findpanel).Visible=true;
- ((Control)_txtfind).Focus();
+ _findpanel.Visible=true;
+ _txtfind.Focus();
 }
 return "";}
 catch(Exception e){ShowError(e,"_abyssfind_click");
@@ -274,13 +274,13 @@ return "";}
 }
 string  _download_click(){
 try{
- ((Control)_lblstate).Text = "         Загрузка...";
- ((Control)_prevquote).Enabled=false;
- ((Control)_nextquote).Enabled=false;
- ((Control)_btninfo).Enabled=false;
- ((Control)_btndownload).Enabled=false;
- ((Control)_btnpage).Enabled=false;
- ((Control)_panel12).Visible=true;
+ _lblstate.Text = "         Загрузка...";
+ _prevquote.Enabled=false;
+ _nextquote.Enabled=false;
+ _btninfo.Enabled=false;
+ _btndownload.Enabled=false;
+ _btnpage.Enabled=false;
+ _panel12.Visible=true;
  _timer4.Enabled=true;
  // Clears the lists before the worker thread fills them, so quotes from the previous download
  // never mix with the new ones.
@@ -302,7 +302,7 @@ for(string i=_combobox1.SelectedIndex.ToString(cul);true;i="0")
 {
 if(i=="0")
 {
- ((Control)_pagepanel).Visible=false;
+ _pagepanel.Visible=false;
 var_choosen = "last";
 if(CompareEqual(var_chold,var_choosen))
 {
@@ -318,7 +318,7 @@ else
 if(i=="1")
 {
 var_url = "http://bash.org.ru/abyss";
- ((Control)_pagepanel).Visible=false;
+ _pagepanel.Visible=false;
 var_choosen = "abyss";
 flag=true;
 }
@@ -326,14 +326,14 @@ else
 if(i=="2")
 {
 var_url = "http://bash.org.ru/abysstop";
- ((Control)_pagepanel).Visible=false;
+ _pagepanel.Visible=false;
 var_choosen = "abysstop";
 flag=true;
 }
 else
 if(i=="3")
 {
- ((Control)_pagepanel).Visible=false;
+ _pagepanel.Visible=false;
 var_choosen = "abyssbest";
 if(CompareEqual(var_chold,var_choosen))
 {
@@ -349,7 +349,7 @@ else
 if(i=="4")
 {
 var_url = "http://bash.org.ru/random";
- ((Control)_pagepanel).Visible=false;
+ _pagepanel.Visible=false;
 var_choosen = "random";
 flag=true;
 }
@@ -357,7 +357,7 @@ else
 if(i=="5")
 {
 var_url = "http://bash.org.ru/best";
- ((Control)_pagepanel).Visible=false;
+ _pagepanel.Visible=false;
 var_choosen = "best";
 flag=true;
 }
@@ -410,13 +410,13 @@ var_choosen = "abyssbest";
 if(_chkproxy.Checked&&(_txtproxyserver.Text.Length>0))
 {
 var_useproxy = "true";
-var_proxyserver = ((Control)_txtproxyserver).Text;
+var_proxyserver = _txtproxyserver.Text;
 var_proxyport = _nmproxyport.Value.ToString(cul);
-if(((Control)_txtproxylogin).Text.Length>0)
+if(_txtproxylogin.Text.Length>0)
 {
 var_proxyauth = "true";
-var_proxylogin = ((Control)_txtproxylogin).Text;
-var_proxypass = ((Control)_txtproxypass).Text;
+var_proxylogin = _txtproxylogin.Text;
+var_proxypass = _txtproxypass.Text;
 }
 else
 {

@@ -19,13 +19,13 @@ namespace Dbasic
                 // Takes the last three characters of the status label; the label must already hold
                 // at least three characters, otherwise the negative start index fails and the
                 // error is shown.
-                olt = Other.SubString(_lblstate.Text, (int)(_lblstate.Text.Length-3),3);
+                olt = Other.SubString(_lblstate.Text, _lblstate.Text.Length-3,3);
                 // Animates a trailing ellipsis: "..." is trimmed off, any other ending gets one
                 // more dot, so the text cycles through one, two and three dots each tick.
                 while (true) {
                   if (olt == "...")
                    {
-                  _lblstate.Text = Other.SubString(_lblstate.Text, 0,(int)(_lblstate.Text.Length-3));
+                  _lblstate.Text = Other.SubString(_lblstate.Text, 0,_lblstate.Text.Length-3);
 
                    gop = true;
                   }
@@ -162,7 +162,7 @@ namespace Dbasic
             strRequest = "quote=" + _numberslist[(int)((var_counter == "" ? 0 :Double.Parse(var_counter,cul)))].ToString() + "&act=" + var_act;
             // ContentLength is the character count of strRequest; this equals the byte count only
             // while the body stays ASCII, as it does for numeric quotes and plain action names.
-            _request.ContentLength = (long)((double)(strRequest.Length) );
+            _request.ContentLength = strRequest.Length;
             htControls.Remove("_stream");
             _stream = new BinaryFile.BinaryFile( _request.GetStream(), true );
             htControls.Add("_stream", _stream);
@@ -388,7 +388,7 @@ namespace Dbasic
                 // The query text is lowercased with cul; SQLite keywords and table names are
                 // case-insensitive, so this does not change what is selected.
                 query = "SELECT * FROM LastQuote".ToLower(cul);
-                _command.CommandText = (string)query;
+                _command.CommandText = query;
                 _reader.Value = _command.ExecuteReader();
                 // Column 1 of the first LastQuote row holds the category and column 2 the quote
                 // index; these values also name the table read below. A new database has no row
@@ -407,7 +407,7 @@ namespace Dbasic
                  	// SQLite returns rows in the same order each time; list position i then
                  	// describes one quote.
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -415,7 +415,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -423,7 +423,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
                         _ratingslist.Add(_reader.GetValue(0));
@@ -431,7 +431,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
                         _numberslist.Add(_reader.GetValue(0));
@@ -462,7 +462,7 @@ namespace Dbasic
                 else if (var_rate == "abyss" || var_rate == "abyssbest")   {
  
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -470,7 +470,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -478,14 +478,14 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
                         _ratingslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -512,7 +512,7 @@ namespace Dbasic
                 else if (var_rate == "abysstop")   {
  
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -520,7 +520,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -528,14 +528,14 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
                         _ratingslist.Add(_reader.GetValue(0));
                   }
                     _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
                         _numberslist.Add(_reader.GetValue(0));
@@ -559,14 +559,14 @@ namespace Dbasic
                 else if (var_rate == "random" || var_rate == "best" || var_rate == "byrating")  {
  
                  	query = "SELECT Text FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 	            _quoteslist.Add(_reader.GetValue(0));
                 }
                     _reader.Close();
                  	query = "SELECT Date FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -574,7 +574,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Rating FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 
@@ -583,7 +583,7 @@ namespace Dbasic
                 }
                     _reader.Close();
                  	query = "SELECT Number FROM ".ToLower(cul) + var_choosen;
-                    _command.CommandText = (string)query;
+                    _command.CommandText = query;
                     _reader.Value = _command.ExecuteReader();
                 while (_reader.ReadNextRow()) {
 

@@ -68,12 +68,12 @@ namespace Dbasic
                         if(!CompareEqual(l_pos1, "-1"))
                         {
                             l_pos2 = var_result.IndexOf(System.Convert.ToChar(34).ToString(cul)+">", int.Parse(l_pos1==""?"0":l_pos1,cul)).ToString(cul);
-                            var_mpnum = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+33), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-33));
+                            var_mpnum = Other.SubString(var_result, int.Parse(l_pos1==""?"0":l_pos1, cul)+33, int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-33);
                             // The page counter maximum only grows here, so a smaller count parsed
                             // later does not shrink the range already set.
-                            if(int.Parse(var_mpnum==""?"0":var_mpnum, cul) >= (double)_choosepage.Maximum)
+                            if(int.Parse(var_mpnum==""?"0":var_mpnum, cul) >= _choosepage.Maximum)
                             {
-                                _choosepage.Maximum = (int)int.Parse(var_mpnum==""?"0":var_mpnum, cul);
+                                _choosepage.Maximum = int.Parse(var_mpnum==""?"0":var_mpnum, cul);
                                 _pagecounter.Text = _choosepage.Value.ToString(cul)+"/"+var_mpnum;
                             }
                         }
@@ -90,12 +90,12 @@ namespace Dbasic
                             if(!CompareEqual(l_pos1, "-1"))
                             {
                                 l_pos2 = var_result.IndexOf("</span><a href=", int.Parse(l_pos1==""?"0":l_pos1, cul)).ToString(cul);
-                                var_mpnum = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+22), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-22));
-                                _choosepage.Maximum = (int)int.Parse(var_mpnum==""?"0":var_mpnum, cul);
+                                var_mpnum = Other.SubString(var_result, int.Parse(l_pos1==""?"0":l_pos1, cul)+22, int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-22);
+                                _choosepage.Maximum = int.Parse(var_mpnum==""?"0":var_mpnum, cul);
                                 // These modes open on the newest page, so both the counter and the
                                 // current value are set to the page count.
                                 _pagecounter.Text = var_mpnum+"/"+var_mpnum;
-                                _choosepage.Value = (int)int.Parse(var_mpnum==""?"0":var_mpnum, cul);
+                                _choosepage.Value = int.Parse(var_mpnum==""?"0":var_mpnum, cul);
                             }
                         }
                         else
@@ -108,7 +108,7 @@ namespace Dbasic
                                 // then ends the call.
                                 l_pos1 = var_result.IndexOf("<p style="+System.Convert.ToChar(34).ToString(cul)+"margin: 0 0 10px 0; padding: 0;"+System.Convert.ToChar(34).ToString(cul)+"><b>", 0).ToString(cul);
                                 l_start = var_result.IndexOf("</b></p>", int.Parse(l_pos1==""?"0":l_pos1, cul)).ToString(cul);
-                                l_r = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+46), (int)(int.Parse(l_start==""?"0":l_start, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-46));
+                                l_r = Other.SubString(var_result, int.Parse(l_pos1==""?"0":l_pos1, cul)+46, int.Parse(l_start==""?"0":l_start, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-46);
                                 _panel12.Visible = false;
                                 MessageBox.Show(l_r, "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1).ToString(cul);
                                 // Clearing var_choosen keeps a later call from showing the same
@@ -131,7 +131,7 @@ namespace Dbasic
                         l_end = var_result.IndexOf("</div>", int.Parse(l_pos1==""?"0":l_pos1, cul)).ToString(cul);
                         // The offset 5 is the length of "<div>". The quote ends at the first
                         // "</div>" after it.
-                        var_quote = Other.SubString(var_result, (int)(int.Parse(l_pos1==""?"0":l_pos1, cul)+5), (int)(int.Parse(l_end==""?"0":l_end, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-5));
+                        var_quote = Other.SubString(var_result, int.Parse(l_pos1==""?"0":l_pos1, cul)+5, int.Parse(l_end==""?"0":l_end, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-5);
                         var_quote = var_quote.Replace("<br>","\r\n");
                         var_quote = var_quote.Replace("<br />","\r\n");
                         // Line breaks are turned into CRLF before entity decoding, so any encoded
@@ -147,7 +147,7 @@ namespace Dbasic
                                 break;
                             }
                             l_pos2 = var_result.IndexOf(System.Convert.ToChar(34).ToString(cul)+">", int.Parse(l_start==""?"0":l_start, cul)).ToString(cul);
-                            l_number = Other.SubString(var_result, (int)(int.Parse(l_start==""?"0":l_start, cul)+17), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_start==""?"0":l_start, cul)-17));
+                            l_number = Other.SubString(var_result, int.Parse(l_start==""?"0":l_start, cul)+17, int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_start==""?"0":l_start, cul)-17);
                             // The offset 11 is the length of "утверждена" plus its space, so the
                             // date starts at the digit "2". Replacing " в " with a space leaves
                             // just the date and time.
@@ -157,7 +157,7 @@ namespace Dbasic
                                 break;
                             }
                             l_dateend = var_result.IndexOf("</div>", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
-                            l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+11), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-11)).Replace(" в "," ");
+                            l_date = Other.SubString(var_result, int.Parse(l_datepos==""?"0":l_datepos, cul)+11, int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-11).Replace(" в "," ");
                             // The rating span id is "v" followed by the quote number. It has to be
                             // looked up after the number is parsed, and its length sets the start
                             // of the rating text.
@@ -168,7 +168,7 @@ namespace Dbasic
                                 break;
                             }
                             l_spanend = var_result.IndexOf("</span>", int.Parse(l_spanpos==""?"0":l_spanpos, cul)).ToString(cul);
-                            l_rating = Other.SubString(var_result, (int)(int.Parse(l_spanpos==""?"0":l_spanpos, cul)+l_spantag.Length), (int)(int.Parse(l_spanend==""?"0":l_spanend, cul)-int.Parse(l_spanpos==""?"0":l_spanpos, cul)-l_spantag.Length));
+                            l_rating = Other.SubString(var_result, int.Parse(l_spanpos==""?"0":l_spanpos, cul)+l_spantag.Length, int.Parse(l_spanend==""?"0":l_spanend, cul)-int.Parse(l_spanpos==""?"0":l_spanpos, cul)-l_spantag.Length);
                             // Blocks starting with a script or iframe are ads. Because they are
                             // skipped, no entry is added to any of the four lists, and the lists
                             // stay the same length.
@@ -191,7 +191,7 @@ namespace Dbasic
                                 break;
                             }
                             l_spanend = var_result.IndexOf("</span>", int.Parse(l_spanpos==""?"0":l_spanpos, cul)).ToString(cul);
-                            l_rating = Other.SubString(var_result, (int)(int.Parse(l_spanpos==""?"0":l_spanpos, cul)+6), (int)(int.Parse(l_spanend==""?"0":l_spanend, cul)-int.Parse(l_spanpos==""?"0":l_spanpos, cul)-6));
+                            l_rating = Other.SubString(var_result, int.Parse(l_spanpos==""?"0":l_spanpos, cul)+6, int.Parse(l_spanend==""?"0":l_spanend, cul)-int.Parse(l_spanpos==""?"0":l_spanpos, cul)-6);
                             // The offset 10 is the length of "добавлена" plus its space.
                             l_datepos = var_result.IndexOf("добавлена 2", int.Parse(l_tag==""?"0":l_tag, cul)).ToString(cul);
                             if(CompareEqual(l_datepos, "-1"))
@@ -199,7 +199,7 @@ namespace Dbasic
                                 break;
                             }
                             l_dateend = var_result.IndexOf("</div>", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
-                            l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+10), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-10));
+                            l_date = Other.SubString(var_result, int.Parse(l_datepos==""?"0":l_datepos, cul)+10, int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-10);
                             if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
@@ -222,7 +222,7 @@ namespace Dbasic
                                     break;
                                 }
                                 l_pos2 = var_result.IndexOf("/rulez", int.Parse(l_start==""?"0":l_start, cul)).ToString(cul);
-                                l_number = Other.SubString(var_result, (int)(int.Parse(l_start==""?"0":l_start, cul)+18), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_start==""?"0":l_start, cul)-18));
+                                l_number = Other.SubString(var_result, int.Parse(l_start==""?"0":l_start, cul)+18, int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_start==""?"0":l_start, cul)-18);
                             }
                             l_datepos = var_result.IndexOf("добавлена 2", int.Parse(l_tag==""?"0":l_tag, cul)).ToString(cul);
                             if(CompareEqual(l_datepos, "-1"))
@@ -230,7 +230,7 @@ namespace Dbasic
                                 break;
                             }
                             l_dateend = var_result.IndexOf("</div>", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
-                            l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+10), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-10));
+                            l_date = Other.SubString(var_result, int.Parse(l_datepos==""?"0":l_datepos, cul)+10, int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-10);
                             if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
@@ -255,7 +255,7 @@ namespace Dbasic
                                 break;
                             }
                             l_pos2 = var_result.IndexOf("</b> ", int.Parse(l_start==""?"0":l_start, cul)).ToString(cul);
-                            l_number = Other.SubString(var_result, (int)(int.Parse(l_start==""?"0":l_start, cul)+6), (int)(int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_start==""?"0":l_start, cul)-6));
+                            l_number = Other.SubString(var_result, int.Parse(l_start==""?"0":l_start, cul)+6, int.Parse(l_pos2==""?"0":l_pos2, cul)-int.Parse(l_start==""?"0":l_start, cul)-6);
                             // The offset 11 is the length of "(сохранена" plus its space. The date
                             // ends at the closing parenthesis.
                             l_datepos = var_result.IndexOf("(сохранена 2", int.Parse(l_tag==""?"0":l_tag, cul)).ToString(cul);
@@ -264,7 +264,7 @@ namespace Dbasic
                                 break;
                             }
                             l_dateend = var_result.IndexOf(")", int.Parse(l_datepos==""?"0":l_datepos, cul)).ToString(cul);
-                            l_date = Other.SubString(var_result, (int)(int.Parse(l_datepos==""?"0":l_datepos, cul)+11), (int)(int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-11)).Replace(" в "," ");
+                            l_date = Other.SubString(var_result, int.Parse(l_datepos==""?"0":l_datepos, cul)+11, int.Parse(l_dateend==""?"0":l_dateend, cul)-int.Parse(l_datepos==""?"0":l_datepos, cul)-11).Replace(" в "," ");
                             if(!(Other.SubString(var_quote, 0, 16) == "<script language") && !(Other.SubString(var_quote, 0, 16) == "<center><script ") && !(Other.SubString(var_quote, 0, 16) == "<center><iframe "))
                             {
                                 _quoteslist.Add(var_quote);
@@ -320,19 +320,19 @@ namespace Dbasic
                         {
                             if((_quoteslist.Count > 0))
                             {
-                                _quoteslist.RemoveAt((int)(_quoteslist.Count-1));
+                                _quoteslist.RemoveAt(_quoteslist.Count-1);
                             }
                             if((_numberslist.Count > 0))
                             {
-                                _numberslist.RemoveAt((int)(_numberslist.Count-1));
+                                _numberslist.RemoveAt(_numberslist.Count-1);
                             }
                             if((_ratingslist.Count > 0))
                             {
-                                _ratingslist.RemoveAt((int)(_ratingslist.Count-1));
+                                _ratingslist.RemoveAt(_ratingslist.Count-1);
                             }
                             if((_datelist.Count > 0))
                             {
-                                _datelist.RemoveAt((int)(_datelist.Count-1));
+                                _datelist.RemoveAt(_datelist.Count-1);
                             }
                         }
                     }
@@ -411,10 +411,10 @@ namespace Dbasic
                                     // duplicate number on the page is filtered only as often as it
                                     // was stored.
                                     _oldnumlist.Remove(_numberslist[int.Parse(l_start==""?"0":l_start, cul)-1].ToString());
-                                    _numberslist.RemoveAt((int)(int.Parse(l_start==""?"0":l_start, cul)-1));
-                                    _quoteslist.RemoveAt((int)(int.Parse(l_start==""?"0":l_start, cul)-1));
-                                    _datelist.RemoveAt((int)(int.Parse(l_start==""?"0":l_start, cul)-1));
-                                    _ratingslist.RemoveAt((int)(int.Parse(l_start==""?"0":l_start, cul)-1));
+                                    _numberslist.RemoveAt(int.Parse(l_start==""?"0":l_start, cul)-1);
+                                    _quoteslist.RemoveAt(int.Parse(l_start==""?"0":l_start, cul)-1);
+                                    _datelist.RemoveAt(int.Parse(l_start==""?"0":l_start, cul)-1);
+                                    _ratingslist.RemoveAt(int.Parse(l_start==""?"0":l_start, cul)-1);
                                 }
                                 l_start = (l_n2+l_step).ToString(cul);
                             }

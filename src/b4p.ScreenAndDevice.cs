@@ -18,12 +18,12 @@ namespace Dbasic {
 				// becomes the delta.
 				a = (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width - (var_fwidth == "" ? 0d : Double.Parse(var_fwidth, cul))).ToString(cul);
 				b = (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 - (var_fheight == "" ? 0d : Double.Parse(var_fheight, cul))).ToString(cul);
-				_panel18.Height = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52);
-				_panel18.Width = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width);
+				_panel18.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52;
+				_panel18.Width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
 				// The shrink and grow branches apply the same offsets, because a is already
 				// negative when the screen got narrower; only the divisors for _number differ
 				// slightly between the two.
-				if ((bool)(System.Convert.ToBoolean(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width < (var_fwidth == "" ? 0d : Double.Parse(var_fwidth, cul))))) {
+				if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width < (var_fwidth == "" ? 0d : Double.Parse(var_fwidth, cul))) {
 					_panelgeneral.Width = (int)(_panelgeneral.Width + (a == "" ? 0d : Double.Parse(a, cul)));
 					_panelconnection.Width = (int)(_panelconnection.Width + (a == "" ? 0d : Double.Parse(a, cul)));
 					_sb.Left = (int)(_sb.Left + (a == "" ? 0d : Double.Parse(a, cul)));
@@ -45,7 +45,7 @@ namespace Dbasic {
 					_number.Width = (int)(_number.Width + (a == "" ? 0d : Double.Parse(a, cul)) / 3.1);
 					_panel12.Left = (int)(_panel12.Left + (a == "" ? 0d : Double.Parse(a, cul)) / 2);
 				}
-				if ((bool)(System.Convert.ToBoolean(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width > (var_fwidth == "" ? 0d : Double.Parse(var_fwidth, cul))))) {
+				if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width > (var_fwidth == "" ? 0d : Double.Parse(var_fwidth, cul))) {
 					_panelgeneral.Width = (int)(_panelgeneral.Width + (a == "" ? 0d : Double.Parse(a, cul)));
 					_panelconnection.Width = (int)(_panelconnection.Width + (a == "" ? 0d : Double.Parse(a, cul)));
 					_sb.Left = (int)(_sb.Left + (a == "" ? 0d : Double.Parse(a, cul)));
@@ -67,12 +67,12 @@ namespace Dbasic {
 				}
 				// When the new height fits the whole general panel, its scroll bar is hidden and
 				// the option panels are pinned to the top.
-				if ((bool)(System.Convert.ToBoolean(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 > (var_fheight == "" ? 0d : Double.Parse(var_fheight, cul))))) {
-					if ((bool)((_panelgeneral.Height + 2) <= System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52)) {
+				if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 > (var_fheight == "" ? 0d : Double.Parse(var_fheight, cul))) {
+					if ((_panelgeneral.Height + 2) <= System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52) {
 						_sb.Visible = false;
-						_panelgeneral.Top = (int)(0);
-						_panelconnection.Top = (int)(0);
-						_aboutpanel.Top = (int)(0);
+						_panelgeneral.Top = 0;
+						_panelconnection.Top = 0;
+						_aboutpanel.Top = 0;
 					}
 					// Bottom-row buttons move by the full height delta so they stay anchored to
 					// the bottom edge.
@@ -93,10 +93,10 @@ namespace Dbasic {
 				// When the general panel is taller than the screen, the scroll bar is shown with a
 				// range of the overflow plus 15 pixels. Example: panel 300, usable height 268
 				// gives Maximum 47.
-				if ((bool)(System.Convert.ToBoolean(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 < (var_fheight == "" ? 0d : Double.Parse(var_fheight, cul))))) {
-					if ((bool)((_panelgeneral.Height - 2) > System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52)) {
-						_sb.Height = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 - 22);
-						_sb.Maximum = (int)(_panelgeneral.Height - (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52) + 15);
+				if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 < (var_fheight == "" ? 0d : Double.Parse(var_fheight, cul))) {
+					if ((_panelgeneral.Height - 2) > System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52) {
+						_sb.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52 - 22;
+						_sb.Maximum = _panelgeneral.Height - (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52) + 15;
 						_sb.Visible = true;
 						_sb.BringToFront();
 					}
@@ -117,8 +117,8 @@ namespace Dbasic {
 				// the stored size stays old and the next call repeats part of the shift.
 				var_fwidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width.ToString(cul);
 				var_fheight = (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52).ToString(cul);
-				_tbc.Height = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52);
-				_tbc.Width = (int)(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width);
+				_tbc.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 52;
+				_tbc.Width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
 				return "";
 			}
 			catch (System.Exception __ex) {
@@ -349,16 +349,16 @@ return "";
 			try {
 				_numtimeout.Value = (int)(Double.Parse(_readsettings("Req_timeout"), cul));
 				_num2.Value = (int)(Double.Parse(_readsettings("font_size"), cul));
-				_storecache.Checked = (bool)(System.Convert.ToBoolean(_readsettings("save_quotes").ToLower(cul)));
-				_onlynew.Checked = (bool)(System.Convert.ToBoolean(_readsettings("only_new").ToLower(cul)));
-				_chkproxy.Checked = (bool)(System.Convert.ToBoolean(_readsettings("use_proxy").ToLower(cul)));
+				_storecache.Checked = System.Convert.ToBoolean(_readsettings("save_quotes").ToLower(cul));
+				_onlynew.Checked = System.Convert.ToBoolean(_readsettings("only_new").ToLower(cul));
+				_chkproxy.Checked = System.Convert.ToBoolean(_readsettings("use_proxy").ToLower(cul));
 				_txtproxyserver.Text = _readsettings("proxy_server");
 				_nmproxyport.Value = (int)(Double.Parse(_readsettings("proxy_port"), cul));
 				_txtproxylogin.Text = _readsettings("proxy_login");
 				_txtproxypass.Text = _readsettings("proxy_pass");
-				_chkcloseprompt.Checked = (bool)(System.Convert.ToBoolean(_readsettings("close_prompt").ToLower(cul)));
-				_chkusedb.Checked = (bool)(System.Convert.ToBoolean(_readsettings("use_db").ToLower(cul)));
-				_chkscrollbypage.Checked = (bool)(System.Convert.ToBoolean(_readsettings("scroll_by_page").ToLower(cul)));
+				_chkcloseprompt.Checked = System.Convert.ToBoolean(_readsettings("close_prompt").ToLower(cul));
+				_chkusedb.Checked = System.Convert.ToBoolean(_readsettings("use_db").ToLower(cul));
+				_chkscrollbypage.Checked = System.Convert.ToBoolean(_readsettings("scroll_by_page").ToLower(cul));
 				_optionsform.close();
 				return "";
 			}
@@ -377,7 +377,7 @@ return "";
 				string key = _dzem.wParam.ToString(cul);
 				if (key == "37") {
 				// Paging and the info toggle need more than one loaded quote.
-				if ((bool)(_quoteslist.Count > 1)) {
+				if (_quoteslist.Count > 1) {
 					if (!_infopanel.Visible) {
 						_prevquote_click();
 					}
@@ -402,7 +402,7 @@ return "";
 				}
 				}
 				if (key == "39"){
-				if ((bool)(_quoteslist.Count > 1)) {
+				if (_quoteslist.Count > 1) {
 					if (!_infopanel.Visible) {
 						_nextquote_click();
 					}
@@ -426,12 +426,12 @@ return "";
 				// make the second branch hide it again.
 				bool visibleState = _infopanel.Visible;
 				if (!visibleState) {
-				if ((bool)(_quoteslist.Count > 1)) {
+				if (_quoteslist.Count > 1) {
 					_infopanel.Visible = true;
 				}
 				}
 				if (visibleState){
-				if ((bool)(_quoteslist.Count > 1)) {
+				if (_quoteslist.Count > 1) {
 					_infopanel.Visible = false;
 				}
 				}
@@ -447,7 +447,7 @@ return "";
 			try {
 				// Index 6 of the combo box selects the by-rating listing before the download
 				// starts.
-				_combobox1.SelectedIndex = (int)(6);
+				_combobox1.SelectedIndex = 6;
 				_download_click();
 				return "";
 			}
