@@ -85,7 +85,7 @@ return "";}
 }
 string  _chkusedb_click(){
 try{
- (MessageBox.Show("Для принятия изменений потребуется перезапуск программы!","",MessageBoxButtons.OK,MessageBoxIcon.Question,MessageBoxDefaultButton.Button1)).ToString(cul);
+ MessageBox.Show("Для принятия изменений потребуется перезапуск программы!","",MessageBoxButtons.OK,MessageBoxIcon.Question,MessageBoxDefaultButton.Button1);
 return "";}
 catch(Exception e){ShowError(e,"_chkusedb_click");
 return "";}

@@ -110,7 +110,7 @@ namespace Dbasic
                                 l_start = var_result.IndexOf("</b></p>", int.Parse(l_pos1==""?"0":l_pos1, cul)).ToString(cul);
                                 l_r = Other.SubString(var_result, int.Parse(l_pos1==""?"0":l_pos1, cul)+46, int.Parse(l_start==""?"0":l_start, cul)-int.Parse(l_pos1==""?"0":l_pos1, cul)-46);
                                 _panel12.Visible = false;
-                                MessageBox.Show(l_r, "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1).ToString(cul);
+                                MessageBox.Show(l_r, "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                                 // Clearing var_choosen keeps a later call from showing the same
                                 // reply again.
                                 var_choosen = "";
@@ -291,7 +291,7 @@ namespace Dbasic
                         }
                         else
                         {
-                            MessageBox.Show("Таких цитат не найдено", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1).ToString(cul);
+                            MessageBox.Show("Таких цитат не найдено", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                             return "";
                         }
                     }
@@ -507,7 +507,7 @@ namespace Dbasic
                         _apprdate.Text = "";
                         _number.Text = "";
                         _panel12.Visible = false;
-                        MessageBox.Show("Новых цитат нет", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1).ToString(cul);
+                        MessageBox.Show("Новых цитат нет", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                     }
                 }
                 else

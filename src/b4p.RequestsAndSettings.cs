@@ -181,9 +181,9 @@ namespace Dbasic
 			try {
 				var_exitpressed = "true";
 				if (CompareEqual(var_closeprmpt, "true")) {
-					// A result of 6 is DialogResult.Yes. Answering No leaves the program running
-					// even though var_exitpressed is already set.
-					if ((((int)MessageBox.Show("Выйти из программы?", "Подтверждение", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1)).ToString(cul) == "6")) {
+					// Answering No leaves the program running even though var_exitpressed is
+					// already set.
+					if (MessageBox.Show("Выйти из программы?", "Подтверждение", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
 						if (mainForm != null) mainForm.Close(); else CloseProgram();
 						return "";
 					}
@@ -674,7 +674,7 @@ namespace Dbasic
 				step = 1;
 				// An empty quote is never sent. The user is only prompted to write one.
 				if ((_txtaddquote.Text.Length > 0.0)) {
-					if ((((int)MessageBox.Show("Добавить цитату?", "Подтверждение", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1)).ToString(cul) == "6")) {
+					if (MessageBox.Show("Добавить цитату?", "Подтверждение", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
 						var_choosen = "add";
 						Cursor.Current = Cursors.WaitCursor;
 						_addquote();

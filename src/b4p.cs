@@ -434,7 +434,7 @@ namespace Dbasic
             {
                 // Copies the device code shown in _lbluser so the user can paste it elsewhere.
                 _hw.SetClipboardData(_lbluser.Text);
-                MessageBox.Show("Код устройства скопирован в буфер обмена","",MessageBoxButtons.OK,MessageBoxIcon.Question,MessageBoxDefaultButton.Button1).ToString();
+                MessageBox.Show("Код устройства скопирован в буфер обмена","",MessageBoxButtons.OK,MessageBoxIcon.Question,MessageBoxDefaultButton.Button1);
                 return "";
             }
             catch(System.Exception exception)
