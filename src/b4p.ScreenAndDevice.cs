@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 
 namespace Dbasic {
 
@@ -368,14 +369,14 @@ return "";
 			}
 		}
 		/// <summary>
-		/// Handles hardware keys: 37 and 39 are left and right, 38 and 40 are up and down, and 134
-		/// toggles the info panel. While the info panel is shown, left, right and up cast ratings
+		/// Handles hardware keys: left and right, up and down, and key code 134, which toggles the
+		/// info panel. While the info panel is shown, left, right and up cast ratings
 		/// instead of navigating.
 		/// </summary>
 		private string _dzem_magicevent() {
 			try {
-				string key = _dzem.wParam.ToString(cul);
-				if (key == "37") {
+				Keys key = (Keys)_dzem.wParam;
+				if (key == Keys.Left) {
 				// Paging and the info toggle need more than one loaded quote.
 				if (_quoteslist.Count > 1) {
 					if (!_infopanel.Visible) {
@@ -386,7 +387,7 @@ return "";
 					}
 				}
 				}
-				if (key == "38"){
+				if (key == Keys.Up){
 				if (!_infopanel.Visible) {
 					if (!_chkscrollbypage.Checked) {
 						// 0x0115 is WM_VSCROLL. wParam 0 and 1 scroll by a line, 2 and 3 by a
@@ -401,7 +402,7 @@ return "";
 					_bayan_click();
 				}
 				}
-				if (key == "39"){
+				if (key == Keys.Right){
 				if (_quoteslist.Count > 1) {
 					if (!_infopanel.Visible) {
 						_nextquote_click();
@@ -411,7 +412,7 @@ return "";
 					}
 				}
 				}
-				if (key == "40"){
+				if (key == Keys.Down){
 				if (!_infopanel.Visible) {
 					if (!_chkscrollbypage.Checked) {
 						_hw.SendMessageToControl(CEnhancedObject.GetControlStringOrRef("MainScreen"), 0x0115, 1, 0);
@@ -421,7 +422,7 @@ return "";
 					}
 				}
 				}
-				if (key == "134"){
+				if (key == (Keys)134){
 				// The visibility is read once, so showing the panel in the first branch does not
 				// make the second branch hide it again.
 				bool visibleState = _infopanel.Visible;
