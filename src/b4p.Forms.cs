@@ -124,8 +124,8 @@ namespace Dbasic
             this._txtaddemail.Left = 60;
             this._txtaddemail.Top = 5;
             this._txtaddemail.Width = 175;
-            // 0x16 is 22 pixels, the height used for single-line text boxes throughout.
-            this._txtaddemail.Height = 0x16;
+            // 22 pixels is the height used for single-line text boxes throughout.
+            this._txtaddemail.Height = 22;
             this._txtaddemail.Text = "";
             this._txtaddemail.BackColor = Color.FromArgb(-1);
             this._txtaddemail.ForeColor = Color.FromArgb(-16777216);
@@ -141,9 +141,9 @@ namespace Dbasic
             this._txtaddquote.Left = 5;
             this._txtaddquote.Top = 30;
             this._txtaddquote.Width = 230;
-            // 0xeb is 235 pixels. With Top 30 the quote box ends at 265, inside the 270-pixel
+            // With Top 30 the quote box ends at 265, inside the 270-pixel
             // backing panel below.
-            this._txtaddquote.Height = 0xeb;
+            this._txtaddquote.Height = 235;
             this._txtaddquote.Text = "";
             this._txtaddquote.BackColor = Color.FromArgb(-1);
             this._txtaddquote.ForeColor = Color.FromArgb(-16777216);
@@ -156,12 +156,12 @@ namespace Dbasic
             this.htControls.Add("_txtaddquote", this._txtaddquote);
             this._panel18 = new CEnhancedPanel(this);
             this._panel18.name = "_panel18";
-            // The panel starts 5 pixels left of the form and is 0xf5 = 245 wide, so it covers the
+            // The panel starts 5 pixels left of the form and is 245 wide, so it covers the
             // full 240-pixel width. Because it is added after the three controls above it on
             // _formadd, it sits behind them as a background.
             this._panel18.Left = -5;
             this._panel18.Top = 0;
-            this._panel18.Width = 0xf5;
+            this._panel18.Width = 245;
             this._panel18.Height = 270;
             this._panel18.BackColor = Color.FromArgb(-4144960);
             this._panel18.Enabled = true;
@@ -195,7 +195,7 @@ namespace Dbasic
             this._optionsform.AddEvents();
             this.htControls.Add("_optionsform", this._optionsform);
             // _aboutpanel, _panelconnection and _panelgeneral all occupy the same 240 x 265 area
-            // (0x109 = 265) at 0,0 on _optionsform. All three are visible, and the earliest added
+            // at 0,0 on _optionsform. All three are visible, and the earliest added
             // (_aboutpanel) is on top, so showing a different page depends on changing their
             // visibility or order.
             this._aboutpanel = new CEnhancedPanel(this);
@@ -203,7 +203,7 @@ namespace Dbasic
             this._aboutpanel.Left = 0;
             this._aboutpanel.Top = 0;
             this._aboutpanel.Width = 240;
-            this._aboutpanel.Height = 0x109;
+            this._aboutpanel.Height = 265;
             this._aboutpanel.BackColor = Color.FromArgb(-1);
             this._aboutpanel.Enabled = true;
             this._aboutpanel.Visible = true;
@@ -215,7 +215,7 @@ namespace Dbasic
             this._txtreg.Left = 5;
             this._txtreg.Top = 200;
             this._txtreg.Width = 130;
-            this._txtreg.Height = 0x16;
+            this._txtreg.Height = 22;
             this._txtreg.Text = "";
             this._txtreg.BackColor = Color.FromArgb(-1);
             this._txtreg.ForeColor = Color.FromArgb(-16777216);
@@ -230,7 +230,7 @@ namespace Dbasic
             this._btnreg.name = "_btnreg";
             this._btnreg.Left = 140;
             this._btnreg.Top = 200;
-            this._btnreg.Width = 0x5f;
+            this._btnreg.Width = 95;
             this._btnreg.Height = 20;
             this._btnreg.Text = "Регистрация";
             this._btnreg.BackColor = Color.FromArgb(-2830136);
@@ -244,10 +244,10 @@ namespace Dbasic
             this._btnkeycopy = new CEnhancedButton(this);
             this._btnkeycopy.name = "_btnkeycopy";
             this._btnkeycopy.Left = 140;
-            // 0xaf is 175. The key copy button lines up with _lbluser on the same row, and the
+            // The key copy button lines up with _lbluser on the same row, and the
             // registration row sits below it at 200.
-            this._btnkeycopy.Top = 0xaf;
-            this._btnkeycopy.Width = 0x5f;
+            this._btnkeycopy.Top = 175;
+            this._btnkeycopy.Width = 95;
             this._btnkeycopy.Height = 20;
             this._btnkeycopy.Text = "Копировать";
             this._btnkeycopy.BackColor = Color.FromArgb(-2830136);
@@ -263,9 +263,9 @@ namespace Dbasic
             this._lbluser = new CEnhancedTextBox(this);
             this._lbluser.name = "_lbluser";
             this._lbluser.Left = 5;
-            this._lbluser.Top = 0xaf;
+            this._lbluser.Top = 175;
             this._lbluser.Width = 130;
-            this._lbluser.Height = 0x16;
+            this._lbluser.Height = 22;
             this._lbluser.Text = "";
             this._lbluser.BackColor = Color.FromArgb(-1);
             this._lbluser.ForeColor = Color.FromArgb(-16777216);
@@ -279,8 +279,8 @@ namespace Dbasic
             this._label52 = new CEnhancedLabel(this);
             this._label52.name = "_label52";
             this._label52.Left = 5;
-            this._label52.Top = 0x9b;
-            this._label52.Width = 0x69;
+            this._label52.Top = 155;
+            this._label52.Width = 105;
             this._label52.Height = 20;
             this._label52.Text = "IMEI:";
             this._label52.BackColor = Color.FromArgb(-1);
@@ -293,7 +293,7 @@ namespace Dbasic
             this._label51 = new CEnhancedLabel(this);
             this._label51.name = "_label51";
             this._label51.Left = 5;
-            this._label51.Top = 0x69;
+            this._label51.Top = 105;
             this._label51.Width = 230;
             this._label51.Height = 40;
             this._label51.Text = "Цена программы - 1$ или 30 рублей. Для покупки зайдите на http://renralor.example/buy.php";
@@ -306,7 +306,7 @@ namespace Dbasic
             this.htControls.Add("_label51", this._label51);
             this._label48 = new CEnhancedLabel(this);
             this._label48.name = "_label48";
-            this._label48.Left = 0x5f;
+            this._label48.Left = 95;
             this._label48.Top = 15;
             this._label48.Width = 140;
             this._label48.Height = 20;
@@ -320,7 +320,7 @@ namespace Dbasic
             this.htControls.Add("_label48", this._label48);
             this._label49 = new CEnhancedLabel(this);
             this._label49.name = "_label49";
-            this._label49.Left = 0x5f;
+            this._label49.Left = 95;
             this._label49.Top = 40;
             this._label49.Width = 100;
             this._label49.Height = 20;
@@ -334,7 +334,7 @@ namespace Dbasic
             this.htControls.Add("_label49", this._label49);
             this._label50 = new CEnhancedLabel(this);
             this._label50.name = "_label50";
-            this._label50.Left = 0x5f;
+            this._label50.Left = 95;
             this._label50.Top = 80;
             this._label50.Width = 130;
             this._label50.Height = 20;
@@ -348,9 +348,9 @@ namespace Dbasic
             this.htControls.Add("_label50", this._label50);
             this._label54 = new CEnhancedLabel(this);
             this._label54.name = "_label54";
-            this._label54.Left = 0x19;
+            this._label54.Left = 25;
             this._label54.Top = 120;
-            this._label54.Width = 0xc3;
+            this._label54.Width = 195;
             this._label54.Height = 20;
             this._label54.Text = "Зарегистрированная версия";
             this._label54.BackColor = Color.FromArgb(-1);
@@ -362,9 +362,9 @@ namespace Dbasic
             this.htControls.Add("_label54", this._label54);
             this._label53 = new CEnhancedLabel(this);
             this._label53.name = "_label53";
-            this._label53.Left = 0x5f;
+            this._label53.Left = 95;
             this._label53.Top = 60;
-            this._label53.Width = 0x4b;
+            this._label53.Width = 75;
             this._label53.Height = 20;
             this._label53.Text = "RenraLor";
             this._label53.BackColor = Color.FromArgb(-1);
@@ -377,7 +377,7 @@ namespace Dbasic
             this._image5 = new CEnhancedImage(this);
             this._image5.name = "_image5";
             this._image5.Left = 10;
-            this._image5.Top = 0x19;
+            this._image5.Top = 25;
             this._image5.Width = 50;
             this._image5.Height = 50;
             this._image5.BackColor = Color.FromArgb(-657956);
@@ -395,7 +395,7 @@ namespace Dbasic
             this._panelconnection.Left = 0;
             this._panelconnection.Top = 0;
             this._panelconnection.Width = 240;
-            this._panelconnection.Height = 0x109;
+            this._panelconnection.Height = 265;
             this._panelconnection.BackColor = Color.FromArgb(-1);
             this._panelconnection.Enabled = true;
             this._panelconnection.Visible = true;
@@ -407,10 +407,10 @@ namespace Dbasic
             // should be matched by the other.
             this._txtproxypass = new CEnhancedTextBox(this);
             this._txtproxypass.name = "_txtproxypass";
-            this._txtproxypass.Left = 0x41;
+            this._txtproxypass.Left = 65;
             this._txtproxypass.Top = 150;
-            this._txtproxypass.Width = 0x9b;
-            this._txtproxypass.Height = 0x16;
+            this._txtproxypass.Width = 155;
+            this._txtproxypass.Height = 22;
             this._txtproxypass.Text = "";
             this._txtproxypass.BackColor = Color.FromArgb(-1);
             this._txtproxypass.ForeColor = Color.FromArgb(-16777216);
@@ -423,10 +423,10 @@ namespace Dbasic
             this.htControls.Add("_txtproxypass", this._txtproxypass);
             this._txtproxylogin = new CEnhancedTextBox(this);
             this._txtproxylogin.name = "_txtproxylogin";
-            this._txtproxylogin.Left = 0x41;
-            this._txtproxylogin.Top = 0x7d;
-            this._txtproxylogin.Width = 0x9b;
-            this._txtproxylogin.Height = 0x16;
+            this._txtproxylogin.Left = 65;
+            this._txtproxylogin.Top = 125;
+            this._txtproxylogin.Width = 155;
+            this._txtproxylogin.Height = 22;
             this._txtproxylogin.Text = "";
             this._txtproxylogin.BackColor = Color.FromArgb(-1);
             this._txtproxylogin.ForeColor = Color.FromArgb(-16777216);
@@ -439,12 +439,11 @@ namespace Dbasic
             this.htControls.Add("_txtproxylogin", this._txtproxylogin);
             this._nmproxyport = new CEnhancedNumUpDown(this);
             this._nmproxyport.name = "_nmproxyport";
-            this._nmproxyport.Left = 0x41;
-            this._nmproxyport.Top = 0x5f;
-            this._nmproxyport.Width = 0x9b;
-            // 0x5f5e0ff is 99,999,999, so the control accepts values from 0 up to that number. It
-            // starts at 0.
-            this._nmproxyport.Maximum = new decimal(0x5f5e0ff);
+            this._nmproxyport.Left = 65;
+            this._nmproxyport.Top = 95;
+            this._nmproxyport.Width = 155;
+            // The control accepts values from 0 up to 99,999,999. It starts at 0.
+            this._nmproxyport.Maximum = new decimal(99999999);
             this._nmproxyport.Value = new decimal(0);
             this._nmproxyport.BackColor = Color.FromArgb(-1);
             this._nmproxyport.Enabled = false;
@@ -456,7 +455,7 @@ namespace Dbasic
             this._label35.name = "_label35";
             this._label35.Left = 5;
             this._label35.Top = 150;
-            this._label35.Width = 0x37;
+            this._label35.Width = 55;
             this._label35.Height = 20;
             this._label35.Text = "Пароль:";
             this._label35.BackColor = Color.FromArgb(-1);
@@ -469,8 +468,8 @@ namespace Dbasic
             this._label34 = new CEnhancedLabel(this);
             this._label34.name = "_label34";
             this._label34.Left = 5;
-            this._label34.Top = 0x7d;
-            this._label34.Width = 0x3c;
+            this._label34.Top = 125;
+            this._label34.Width = 60;
             this._label34.Height = 20;
             this._label34.Text = "Логин:";
             this._label34.BackColor = Color.FromArgb(-1);
@@ -483,8 +482,8 @@ namespace Dbasic
             this._label33 = new CEnhancedLabel(this);
             this._label33.name = "_label33";
             this._label33.Left = 5;
-            this._label33.Top = 0x5f;
-            this._label33.Width = 0x37;
+            this._label33.Top = 95;
+            this._label33.Width = 55;
             this._label33.Height = 20;
             this._label33.Text = "Порт:";
             this._label33.BackColor = Color.FromArgb(-1);
@@ -497,7 +496,7 @@ namespace Dbasic
             this._chkproxy = new CEnhancedCheckBox(this);
             this._chkproxy.name = "_chkproxy";
             this._chkproxy.Left = 5;
-            this._chkproxy.Top = 0x2d;
+            this._chkproxy.Top = 45;
             this._chkproxy.Width = 150;
             this._chkproxy.Height = 20;
             this._chkproxy.Text = "Использовать прокси";
@@ -516,7 +515,7 @@ namespace Dbasic
             this._label32.name = "_label32";
             this._label32.Left = 5;
             this._label32.Top = 70;
-            this._label32.Width = 0x37;
+            this._label32.Width = 55;
             this._label32.Height = 20;
             this._label32.Text = "Сервер:";
             this._label32.BackColor = Color.FromArgb(-1);
@@ -528,10 +527,10 @@ namespace Dbasic
             this.htControls.Add("_label32", this._label32);
             this._txtproxyserver = new CEnhancedTextBox(this);
             this._txtproxyserver.name = "_txtproxyserver";
-            this._txtproxyserver.Left = 0x41;
+            this._txtproxyserver.Left = 65;
             this._txtproxyserver.Top = 70;
-            this._txtproxyserver.Width = 0x9b;
-            this._txtproxyserver.Height = 0x16;
+            this._txtproxyserver.Width = 155;
+            this._txtproxyserver.Height = 22;
             this._txtproxyserver.Text = "";
             this._txtproxyserver.BackColor = Color.FromArgb(-1);
             this._txtproxyserver.ForeColor = Color.FromArgb(-16777216);
@@ -544,9 +543,9 @@ namespace Dbasic
             this.htControls.Add("_txtproxyserver", this._txtproxyserver);
             this._numtimeout = new CEnhancedNumUpDown(this);
             this._numtimeout.name = "_numtimeout";
-            this._numtimeout.Left = 0x91;
+            this._numtimeout.Left = 145;
             this._numtimeout.Top = 10;
-            this._numtimeout.Width = 0x4b;
+            this._numtimeout.Width = 75;
             // The timeout accepts 0 to 100 and starts at 0. The label beside it gives the unit as
             // seconds.
             this._numtimeout.Maximum = new decimal(100);
@@ -562,7 +561,7 @@ namespace Dbasic
             this._label18.Left = 5;
             this._label18.Top = 5;
             this._label18.Width = 130;
-            this._label18.Height = 0x23;
+            this._label18.Height = 35;
             this._label18.Text = "Время ожидания ответа сервера (сек)";
             this._label18.BackColor = Color.FromArgb(-1);
             this._label18.ForeColor = Color.FromArgb(-16777216);
@@ -576,7 +575,7 @@ namespace Dbasic
             this._panelgeneral.Left = 0;
             this._panelgeneral.Top = 0;
             this._panelgeneral.Width = 240;
-            this._panelgeneral.Height = 0x109;
+            this._panelgeneral.Height = 265;
             this._panelgeneral.BackColor = Color.FromArgb(-1);
             this._panelgeneral.Enabled = true;
             this._panelgeneral.Visible = true;
@@ -587,7 +586,7 @@ namespace Dbasic
             this._chkscrollbypage.name = "_chkscrollbypage";
             this._chkscrollbypage.Left = 5;
             this._chkscrollbypage.Top = 150;
-            this._chkscrollbypage.Width = 0xaf;
+            this._chkscrollbypage.Width = 175;
             this._chkscrollbypage.Height = 20;
             this._chkscrollbypage.Text = "Постраничная прокрутка";
             this._chkscrollbypage.BackColor = Color.FromArgb(-1);
@@ -601,10 +600,10 @@ namespace Dbasic
             this.htControls.Add("_chkscrollbypage", this._chkscrollbypage);
             this._label55 = new CEnhancedLabel(this);
             this._label55.name = "_label55";
-            this._label55.Left = 0x19;
-            this._label55.Top = 0x55;
-            this._label55.Width = 0x5f;
-            this._label55.Height = 0x23;
+            this._label55.Left = 25;
+            this._label55.Top = 85;
+            this._label55.Width = 95;
+            this._label55.Height = 35;
             this._label55.Text = "Использовать базу данных";
             this._label55.BackColor = Color.FromArgb(-1);
             this._label55.ForeColor = Color.FromArgb(-16777216);
@@ -618,9 +617,9 @@ namespace Dbasic
             // Each button sits on the same row as its checkbox, at Top 35, 60 and 90 respectively.
             this._cleardb = new CEnhancedButton(this);
             this._cleardb.name = "_cleardb";
-            this._cleardb.Left = 0x91;
+            this._cleardb.Left = 145;
             this._cleardb.Top = 90;
-            this._cleardb.Width = 0x4b;
+            this._cleardb.Width = 75;
             this._cleardb.Height = 20;
             this._cleardb.Text = "Очистить";
             this._cleardb.BackColor = Color.FromArgb(-2830136);
@@ -653,9 +652,9 @@ namespace Dbasic
             // with the font size caption.
             this._num2 = new CEnhancedNumUpDown(this);
             this._num2.name = "_num2";
-            this._num2.Left = 0x91;
+            this._num2.Left = 145;
             this._num2.Top = 5;
-            this._num2.Width = 0x4b;
+            this._num2.Width = 75;
             this._num2.Maximum = new decimal(100);
             this._num2.Value = new decimal(0);
             this._num2.BackColor = Color.FromArgb(-1);
@@ -666,9 +665,9 @@ namespace Dbasic
             this.htControls.Add("_num2", this._num2);
             this._clearcache = new CEnhancedButton(this);
             this._clearcache.name = "_clearcache";
-            this._clearcache.Left = 0x91;
+            this._clearcache.Left = 145;
             this._clearcache.Top = 60;
-            this._clearcache.Width = 0x4b;
+            this._clearcache.Width = 75;
             this._clearcache.Height = 20;
             this._clearcache.Text = "Очистить";
             this._clearcache.BackColor = Color.FromArgb(-2830136);
@@ -681,9 +680,9 @@ namespace Dbasic
             this.htControls.Add("_clearcache", this._clearcache);
             this._clearonlynew = new CEnhancedButton(this);
             this._clearonlynew.name = "_clearonlynew";
-            this._clearonlynew.Left = 0x91;
-            this._clearonlynew.Top = 0x23;
-            this._clearonlynew.Width = 0x4b;
+            this._clearonlynew.Left = 145;
+            this._clearonlynew.Top = 35;
+            this._clearonlynew.Width = 75;
             this._clearonlynew.Height = 20;
             this._clearonlynew.Text = "Очистить";
             this._clearonlynew.BackColor = Color.FromArgb(-2830136);
@@ -697,7 +696,7 @@ namespace Dbasic
             this._chkcloseprompt = new CEnhancedCheckBox(this);
             this._chkcloseprompt.name = "_chkcloseprompt";
             this._chkcloseprompt.Left = 5;
-            this._chkcloseprompt.Top = 0x7d;
+            this._chkcloseprompt.Top = 125;
             this._chkcloseprompt.Width = 170;
             this._chkcloseprompt.Height = 20;
             this._chkcloseprompt.Text = "Подтверждать закрытие";
@@ -731,8 +730,8 @@ namespace Dbasic
             this._onlynew = new CEnhancedCheckBox(this);
             this._onlynew.name = "_onlynew";
             this._onlynew.Left = 5;
-            this._onlynew.Top = 0x23;
-            this._onlynew.Width = 0x7d;
+            this._onlynew.Top = 35;
+            this._onlynew.Width = 125;
             this._onlynew.Height = 20;
             this._onlynew.Text = "Только новые";
             this._onlynew.BackColor = Color.FromArgb(-1);
@@ -750,7 +749,7 @@ namespace Dbasic
             this._fontsize.name = "_fontsize";
             this._fontsize.Left = 10;
             this._fontsize.Top = 5;
-            this._fontsize.Width = 0x69;
+            this._fontsize.Width = 105;
             this._fontsize.Height = 20;
             this._fontsize.Text = "Размер шрифта";
             this._fontsize.BackColor = Color.FromArgb(-1);
@@ -785,10 +784,10 @@ namespace Dbasic
             this.htControls.Add("_mainform", this._mainform);
             this._infopanel = new CEnhancedPanel(this);
             this._infopanel.name = "_infopanel";
-            this._infopanel.Left = 0x23;
+            this._infopanel.Left = 35;
             this._infopanel.Top = 100;
             this._infopanel.Width = 160;
-            this._infopanel.Height = 0x5f;
+            this._infopanel.Height = 95;
             this._infopanel.BackColor = Color.FromArgb(-4144960);
             this._infopanel.Enabled = true;
             // The info, loading, find and page panels are all added to _mainform before
@@ -800,10 +799,10 @@ namespace Dbasic
             this.htControls.Add("_infopanel", this._infopanel);
             this._btnpage = new CEnhancedButton(this);
             this._btnpage.name = "_btnpage";
-            // The bottom row sits at Top 0xf5 = 245. From left to right it holds the download
-            // button (5), the info button (70), previous (150), page (0xb9 = 185) and next (200).
-            this._btnpage.Left = 0xb9;
-            this._btnpage.Top = 0xf5;
+            // The bottom row sits at Top 245. From left to right it holds the download
+            // button (5), the info button (70), previous (150), page (185) and next (200).
+            this._btnpage.Left = 185;
+            this._btnpage.Top = 245;
             this._btnpage.Width = 15;
             this._btnpage.Height = 20;
             this._btnpage.Text = "^";
@@ -820,8 +819,8 @@ namespace Dbasic
             this._nextquote = new CEnhancedButton(this);
             this._nextquote.name = "_nextquote";
             this._nextquote.Left = 200;
-            this._nextquote.Top = 0xf5;
-            this._nextquote.Width = 0x23;
+            this._nextquote.Top = 245;
+            this._nextquote.Width = 35;
             this._nextquote.Height = 20;
             this._nextquote.Text = ">>";
             this._nextquote.BackColor = Color.FromArgb(-2830136);
@@ -835,8 +834,8 @@ namespace Dbasic
             this._prevquote = new CEnhancedButton(this);
             this._prevquote.name = "_prevquote";
             this._prevquote.Left = 150;
-            this._prevquote.Top = 0xf5;
-            this._prevquote.Width = 0x23;
+            this._prevquote.Top = 245;
+            this._prevquote.Width = 35;
             this._prevquote.Height = 20;
             this._prevquote.Text = "<<";
             this._prevquote.BackColor = Color.FromArgb(-2830136);
@@ -850,8 +849,8 @@ namespace Dbasic
             this._btninfo = new CEnhancedButton(this);
             this._btninfo.name = "_btninfo";
             this._btninfo.Left = 70;
-            this._btninfo.Top = 0xf5;
-            this._btninfo.Width = 0x41;
+            this._btninfo.Top = 245;
+            this._btninfo.Width = 65;
             this._btninfo.Height = 20;
             this._btninfo.Text = "Инфо";
             this._btninfo.BackColor = Color.FromArgb(-2830136);
@@ -865,8 +864,8 @@ namespace Dbasic
             this._btndownload = new CEnhancedButton(this);
             this._btndownload.name = "_btndownload";
             this._btndownload.Left = 5;
-            this._btndownload.Top = 0xf5;
-            this._btndownload.Width = 0x41;
+            this._btndownload.Top = 245;
+            this._btndownload.Width = 65;
             this._btndownload.Height = 20;
             this._btndownload.Text = "Обновить";
             this._btndownload.BackColor = Color.FromArgb(-2830136);
@@ -889,8 +888,8 @@ namespace Dbasic
             this._panel12.name = "_panel12";
             this._panel12.Left = 50;
             this._panel12.Top = 120;
-            this._panel12.Width = 0x7d;
-            this._panel12.Height = 0x37;
+            this._panel12.Width = 125;
+            this._panel12.Height = 55;
             this._panel12.BackColor = Color.FromArgb(-4144960);
             this._panel12.Enabled = true;
             this._panel12.Visible = false;
@@ -901,7 +900,7 @@ namespace Dbasic
             this._button28.name = "_button28";
             this._button28.Left = 5;
             this._button28.Top = 30;
-            this._button28.Width = 0x73;
+            this._button28.Width = 115;
             this._button28.Height = 20;
             this._button28.Text = "Отмена";
             this._button28.BackColor = Color.FromArgb(-2830136);
@@ -916,9 +915,9 @@ namespace Dbasic
             this._lblstate.name = "_lblstate";
             this._lblstate.Left = 0;
             this._lblstate.Top = 5;
-            this._lblstate.Width = 0x7d;
+            this._lblstate.Width = 125;
             this._lblstate.Height = 20;
-            // The leading spaces push the text toward the middle of the 125-pixel (0x7d) label
+            // The leading spaces push the text toward the middle of the 125-pixel label
             // instead of using alignment.
             this._lblstate.Text = "           Загрузка...";
             this._lblstate.BackColor = Color.FromArgb(-4144960);
@@ -932,9 +931,9 @@ namespace Dbasic
             // bar, 20 pixels high. _mainscreen starts just below it at Top 20.
             this._number = new CEnhancedTextBox(this);
             this._number.name = "_number";
-            this._number.Left = 0xb9;
+            this._number.Left = 185;
             this._number.Top = 0;
-            this._number.Width = 0x37;
+            this._number.Width = 55;
             this._number.Height = 20;
             this._number.Text = "";
             this._number.BackColor = Color.FromArgb(-1);
@@ -948,7 +947,7 @@ namespace Dbasic
             this.htControls.Add("_number", this._number);
             this._rating = new CEnhancedTextBox(this);
             this._rating.name = "_rating";
-            this._rating.Left = 0x87;
+            this._rating.Left = 135;
             this._rating.Top = 0;
             this._rating.Width = 50;
             this._rating.Height = 20;
@@ -964,7 +963,7 @@ namespace Dbasic
             this.htControls.Add("_rating", this._rating);
             this._qcounter = new CEnhancedTextBox(this);
             this._qcounter.name = "_qcounter";
-            this._qcounter.Left = 0x55;
+            this._qcounter.Left = 85;
             this._qcounter.Top = 0;
             this._qcounter.Width = 50;
             this._qcounter.Height = 20;
@@ -984,10 +983,10 @@ namespace Dbasic
             this.htControls.Add("_settingslist", this._settingslist);
             this._findpanel = new CEnhancedPanel(this);
             this._findpanel.name = "_findpanel";
-            this._findpanel.Left = 0x23;
-            this._findpanel.Top = 0xaf;
+            this._findpanel.Left = 35;
+            this._findpanel.Top = 175;
             this._findpanel.Width = 150;
-            this._findpanel.Height = 0x37;
+            this._findpanel.Height = 55;
             this._findpanel.BackColor = Color.FromArgb(-4144960);
             this._findpanel.Enabled = true;
             this._findpanel.Visible = false;
@@ -996,7 +995,7 @@ namespace Dbasic
             this.htControls.Add("_findpanel", this._findpanel);
             this._btncancelfind = new CEnhancedButton(this);
             this._btncancelfind.name = "_btncancelfind";
-            this._btncancelfind.Left = 0x4b;
+            this._btncancelfind.Left = 75;
             this._btncancelfind.Top = 30;
             this._btncancelfind.Width = 70;
             this._btncancelfind.Height = 20;
@@ -1029,7 +1028,7 @@ namespace Dbasic
             this._txtfind.Left = 5;
             this._txtfind.Top = 5;
             this._txtfind.Width = 140;
-            this._txtfind.Height = 0x16;
+            this._txtfind.Height = 22;
             this._txtfind.Text = "";
             this._txtfind.BackColor = Color.FromArgb(-1);
             this._txtfind.ForeColor = Color.FromArgb(-16777216);
@@ -1045,7 +1044,7 @@ namespace Dbasic
             this._apprrating = new CEnhancedLabel(this);
             this._apprrating.name = "_apprrating";
             this._apprrating.Left = 10;
-            this._apprrating.Top = 0x2d;
+            this._apprrating.Top = 45;
             this._apprrating.Width = 140;
             this._apprrating.Height = 20;
             this._apprrating.Text = "";
@@ -1058,7 +1057,7 @@ namespace Dbasic
             this.htControls.Add("_apprrating", this._apprrating);
             this._suxx = new CEnhancedButton(this);
             this._suxx.name = "_suxx";
-            this._suxx.Left = 0x69;
+            this._suxx.Left = 105;
             this._suxx.Top = 70;
             this._suxx.Width = 50;
             this._suxx.Height = 20;
@@ -1075,7 +1074,7 @@ namespace Dbasic
             this.htControls.Add("_suxx", this._suxx);
             this._bayan = new CEnhancedButton(this);
             this._bayan.name = "_bayan";
-            this._bayan.Left = 0x37;
+            this._bayan.Left = 55;
             this._bayan.Top = 70;
             this._bayan.Width = 50;
             this._bayan.Height = 20;
@@ -1120,7 +1119,7 @@ namespace Dbasic
             this._apprnumber = new CEnhancedLabel(this);
             this._apprnumber.name = "_apprnumber";
             this._apprnumber.Left = 10;
-            this._apprnumber.Top = 0x19;
+            this._apprnumber.Top = 25;
             this._apprnumber.Width = 140;
             this._apprnumber.Height = 20;
             this._apprnumber.Text = "";
@@ -1145,7 +1144,7 @@ namespace Dbasic
             this._combobox1.name = "_combobox1";
             this._combobox1.Left = 0;
             this._combobox1.Top = 0;
-            this._combobox1.Width = 0x55;
+            this._combobox1.Width = 85;
             this._combobox1.Height = 20;
             this._combobox1.Text = "";
             this._combobox1.BackColor = Color.FromArgb(-1);
@@ -1170,7 +1169,7 @@ namespace Dbasic
             this._combobox1.AddEvents();
             this._pagepanel = new CEnhancedPanel(this);
             this._pagepanel.name = "_pagepanel";
-            this._pagepanel.Left = 0x23;
+            this._pagepanel.Left = 35;
             this._pagepanel.Top = 180;
             this._pagepanel.Width = 150;
             this._pagepanel.Height = 50;
@@ -1184,7 +1183,7 @@ namespace Dbasic
             this._label56.name = "_label56";
             this._label56.Left = 5;
             this._label56.Top = 5;
-            this._label56.Width = 0x4b;
+            this._label56.Width = 75;
             this._label56.Height = 20;
             this._label56.Text = "Страница:";
             this._label56.BackColor = Color.FromArgb(-4144960);
@@ -1198,7 +1197,7 @@ namespace Dbasic
             this._pagecounter.name = "_pagecounter";
             this._pagecounter.Left = 80;
             this._pagecounter.Top = 5;
-            this._pagecounter.Width = 0x41;
+            this._pagecounter.Width = 65;
             this._pagecounter.Height = 20;
             this._pagecounter.Text = "";
             this._pagecounter.BackColor = Color.FromArgb(-4144960);
@@ -1211,8 +1210,8 @@ namespace Dbasic
             this._choosepage = new CEnhancedNumUpDown(this);
             this._choosepage.name = "_choosepage";
             this._choosepage.Left = 5;
-            this._choosepage.Top = 0x19;
-            this._choosepage.Width = 0x41;
+            this._choosepage.Top = 25;
+            this._choosepage.Width = 65;
             // The page selector accepts 0 to 100 and starts at 0.
             this._choosepage.Maximum = new decimal(100);
             this._choosepage.Value = new decimal(0);
@@ -1225,8 +1224,8 @@ namespace Dbasic
             this._btnchoosepage = new CEnhancedButton(this);
             this._btnchoosepage.name = "_btnchoosepage";
             this._btnchoosepage.Left = 70;
-            this._btnchoosepage.Top = 0x19;
-            this._btnchoosepage.Width = 0x4b;
+            this._btnchoosepage.Top = 25;
+            this._btnchoosepage.Width = 75;
             this._btnchoosepage.Height = 20;
             this._btnchoosepage.Text = "Перейти";
             this._btnchoosepage.BackColor = Color.FromArgb(-2830136);
