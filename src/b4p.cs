@@ -107,7 +107,7 @@ namespace Dbasic
 				CEnhancedObject.AddRunTimeEvent(htControls[name], name, eventName, subName);
 		}
         #region Utility Functions
-        public bool CompareEqual(string rSide, string lSide)
+        public bool CompareEqual(string lSide, string rSide)
         {
             // An empty string and "0" count as equal in either order, so an unset numeric global
             // compares equal to zero. Any other pair must match exactly.
