@@ -439,22 +439,22 @@ namespace Dbasic
 
 		private string _optionsok_click() {
 			try {
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("Req_timeout", _numtimeout.Value.ToString(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("font_size", _num2.Value.ToString(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("save_quotes", _storecache.Checked.ToString(cul).ToLower(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("only_new", _onlynew.Checked.ToString(cul).ToLower(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("use_proxy", _chkproxy.Checked.ToString(cul).ToLower(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("proxy_server", _txtproxyserver.Text);
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("proxy_port", _nmproxyport.Value.ToString(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("proxy_login", _txtproxylogin.Text);
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("proxy_pass", _txtproxypass.Text);
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("close_prompt", _chkcloseprompt.Checked.ToString(cul).ToLower(cul));
-				((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("scroll_by_page", _chkscrollbypage.Checked.ToString(cul).ToLower(cul));
+				_writesettings("Req_timeout", _numtimeout.Value.ToString(cul));
+				_writesettings("font_size", _num2.Value.ToString(cul));
+				_writesettings("save_quotes", _storecache.Checked.ToString(cul).ToLower(cul));
+				_writesettings("only_new", _onlynew.Checked.ToString(cul).ToLower(cul));
+				_writesettings("use_proxy", _chkproxy.Checked.ToString(cul).ToLower(cul));
+				_writesettings("proxy_server", _txtproxyserver.Text);
+				_writesettings("proxy_port", _nmproxyport.Value.ToString(cul));
+				_writesettings("proxy_login", _txtproxylogin.Text);
+				_writesettings("proxy_pass", _txtproxypass.Text);
+				_writesettings("close_prompt", _chkcloseprompt.Checked.ToString(cul).ToLower(cul));
+				_writesettings("scroll_by_page", _chkscrollbypage.Checked.ToString(cul).ToLower(cul));
 				// use_db is written only when it changed, and the program then closes, because the
 				// change needs a restart to take effect. The other options are saved first, so
 				// they persist even after the exit.
 				if (_readsettings("use_db") != _chkusedb.Checked.ToString(cul).ToLower(cul)) {
-					((del2) htSubs[("_" + "WriteSettings".ToLower(cul))]).Invoke("use_db", _chkusedb.Checked.ToString(cul).ToLower(cul));
+					_writesettings("use_db", _chkusedb.Checked.ToString(cul).ToLower(cul));
 					MessageBox.Show("Пожалуйста, перезапустите программу чтобы изменения вступили в силу", "", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 					var_closeprmpt = "false";
 					var_exitpressed = "true";
